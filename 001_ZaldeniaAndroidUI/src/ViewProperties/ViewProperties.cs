@@ -1,0 +1,17 @@
+namespace Zaldenia.Android.UI.ViewProperties
+{
+    public enum XAlign
+    {
+        Left,
+        Right,
+        Center
+    }
+
+    public enum YAlign
+    {
+        Top,
+        Bottom,
+        Center
+    }
+    
+}

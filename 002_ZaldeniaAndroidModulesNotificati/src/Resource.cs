@@ -1,0 +1,8 @@
+namespace Zaldenia.Android.Modules.Notifications
+{
+    public partial class Resource
+    {
+        public Resource()
+	    { }
+    }
+}

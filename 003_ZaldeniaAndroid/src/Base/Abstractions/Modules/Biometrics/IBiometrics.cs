@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+using Zaldenia.Core;
+
+namespace Zaldenia.Android.Base.Abstractions.Modules.Biometrics
+{
+    public interface IBiometrics : IModule
+    {
+        Task<int> Biometrics();
+        
+        Task<bool> AuthenticateWithFingerprint(IFingerprintAuthenticationInfo info, int timeout);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zaldenia.Android.Base.Mvx.Common
+{
+	public enum FlyoutPosition
+	{
+		Left,
+		Content,
+		Right
+	}
+}

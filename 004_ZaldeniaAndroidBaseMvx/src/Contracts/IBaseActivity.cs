@@ -1,0 +1,16 @@
+using Android.Views;
+using Zaldenia.Core.Services.Events;
+using Zaldenia.Core.Modules;
+using Zaldenia.Core.Contracts;
+using Zaldenia.Android.Base.Mvx.Extensions;
+
+
+namespace Zaldenia.Android.Base.Mvx.Contracts
+{
+	public interface IBaseActivity
+	{
+		public View SnackbarCoordinatorLayout { get; }
+
+		void RequestInteraction(InteractionRequestEventArgs e);
+	}
+}

@@ -1,0 +1,16 @@
+using Android.OS;
+using Android.Runtime;
+using Zaldenia.Android.Base.Mvx.Extensions;
+using Zaldenia.Core.Contracts;
+using Zaldenia.Core.Modules;
+using System.Threading.Tasks;
+
+namespace Zaldenia.Android.Base.Mvx.Contracts
+{
+	public interface IBaseApplication
+	{
+		Task LoadModules();
+
+		bool ClearStack { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+using Android.OS;
+
+namespace Zaldenia.Android.Base.Mvx.Contracts
+{
+	public interface IMapParent
+	{
+		public Bundle Bundle { get; }
+	}
+}

@@ -1,0 +1,10 @@
+using Java.Lang;
+
+namespace Zaldenia.Android.Base.Mvx.Extensions;
+
+public class JavaHolder : Object
+{
+    public readonly object Instance;
+
+    public JavaHolder(object instance) => Instance = instance;
+}

@@ -1,0 +1,33 @@
+using Android.OS;
+using Zaldenia.Android.Base.Mvx.Contracts;
+using Zaldenia.Core.Services;
+using Zaldenia.Core.ViewModels;
+using Zaldenia.Core.ViewModels.Contracts;
+using MvvmCross;
+
+namespace Zaldenia.Android.Base.Mvx.Lifecycle;
+
+public abstract class BaseActivity<TViewModel, SViewModel> : BaseActivity<TViewModel>, IBaseActivity
+    where TViewModel : ViewModel
+    where SViewModel : ViewModel, ISplashViewModel
+{
+    private const string ActivityId = "ID";
+
+    protected override void NavigateToSplash(Bundle bundle)
+    {
+        if (bundle == null) return;
+
+        if(GetHashCode().Equals(bundle.GetInt(ActivityId))) return;
+        
+        var navigationService = MvvmCross.Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
+        
+        navigationService.ClearStackAndContinueWith(() => 
+            navigationService.Navigate<SViewModel>());
+    }
+
+    protected override void OnSaveInstanceState(Bundle outState)
+    {
+        outState.PutInt(ActivityId, GetHashCode());
+        base.OnSaveInstanceState(outState);
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading.Tasks;
+using Zaldenia.Android.Base.Mvx.Attributes;
+using Zaldenia.Android.Base.Mvx.Contracts;
+using Zaldenia.Android.Base.Mvx.Extensions;
+using Zaldenia.Core.Contracts;
+using MvvmCross.Platforms.Android.Presenters.Attributes;
+using MvvmCross.Presenters;
+using MvvmCross.ViewModels;
+
+namespace Zaldenia.Android.Base.Mvx.ViewPresenters;
+
+public class FlyoutViewPresenter<TLeftAttribute, TMainAttribute, TRightAttribute>(IEnumerable<Assembly> androidViewAssemblies)
+    : BaseViewPresenter(androidViewAssemblies)
+    where TLeftAttribute : Attribute
+    where TMainAttribute : Attribute
+    where TRightAttribute : Attribute
+{
+    public override void RegisterAttributeTypes()
+    {
+        base.RegisterAttributeTypes();
+
+        AttributeTypesToActionsDictionary.Register<FlyoutPresentationAttribute>(ShowFlyoutView, HideFlyoutView);
+    }
+
+    protected virtual Task<bool> ShowFlyoutView(Type type, FlyoutPresentationAttribute attribute, MvxViewModelRequest request)
+    {
+        var left = request.ViewModelType.GetCustomAttribute<TLeftAttribute>();
+        var main = request.ViewModelType.GetCustomAttribute<TMainAttribute>();
+        var right = request.ViewModelType.GetCustomAttribute<TRightAttribute>();
+
+        var viewResId = 0;
+        if (left != null)
+        {
+            viewResId = Extensions.ResourceIdUtils.Id("flyout_left_view");
+        }
+
+        if (right != null)
+        {
+            viewResId = Extensions.ResourceIdUtils.Id("flyout_right_view");
+        }
+
+        if (main != null)
+        {
+            viewResId = ResourceIdUtils.Id("flyout_main_view");
+        }
+
+        attribute.FragmentContentId = viewResId;
+        if (main != null)
+        {
+            if (CurrentActivity is IFlyoutActivity flyout)
+            {
+                flyout.FragmentView.DoContentNavigation();
+            }
+        }
+        ShowFragment(type, attribute, request);
+
+        return Task.FromResult(true);
+    }
+
+    public virtual Task<bool> HideFlyoutView(IMvxViewModel viewModel, FlyoutPresentationAttribute attribute)
+    {
+        return Task.FromResult(true);
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using Zaldenia.Android.Base.Mvx.Attributes;
+using Zaldenia.Android.Base.Mvx.Managers;
+using Zaldenia.Core.Mvx;
+using MvvmCross.Platforms.Android.Presenters.Attributes;
+using MvvmCross.ViewModels;
+
+namespace Zaldenia.Android.Base.Mvx.Views.Contracts
+{
+	public interface IZaldeniaBottomNavigationView
+	{
+		bool DidRegisterViewModelType(Type viewModelType, ZaldeniaBottomNavigationPresentationAttribute attribute);
+		void RegisterViewModelType(MvxViewModelRequest viewModelType, ZaldeniaBottomNavigationPresentationAttribute attribute);
+		void PopItemFromStack(IMvxViewModel model, ZaldeniaBottomNavigationPresentationAttribute attribute);
+		void PerformChangePresentation(Type viewModelType);
+	}
+}

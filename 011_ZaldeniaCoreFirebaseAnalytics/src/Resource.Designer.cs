@@ -1,0 +1,5 @@
+namespace Zaldenia.Core.Firebase.Analytics;
+
+public class Resource : _Microsoft.Android.Resource.Designer.Resource
+{
+}

@@ -1,0 +1,7 @@
+namespace Zaldenia.Core.GraphQl.Attributes
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    public class IgnoreAttribute: Attribute
+    {
+    }
+}

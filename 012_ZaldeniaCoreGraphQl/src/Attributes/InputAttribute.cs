@@ -1,0 +1,5 @@
+namespace Zaldenia.Core.GraphQl.Attributes
+{
+    [AttributeUsage(AttributeTargets.Property)]
+    public class InputAttribute : Attribute { }
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace Zaldenia.Core.GraphQl.Attributes
+{
+    [AttributeUsage(AttributeTargets.Property)]
+    public class QueryableAttribute : Attribute { }
+}

@@ -1,0 +1,5 @@
+namespace Zaldenia.Core.GraphQl.Attributes
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ShadowFetchAttribute : Attribute { }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Zaldenia.Core.BL.Contracts
+{
+    public interface IUpdateDeviceEntity
+    {
+        string Table { get; set; }
+        DateTime EditDate { get; set; }
+        void Save();
+    }
+}

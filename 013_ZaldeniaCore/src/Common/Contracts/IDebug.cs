@@ -1,0 +1,8 @@
+namespace Zaldenia.Core.Common.Contracts
+{
+    public interface IDebug
+    {
+        string Log { get; }
+        void WriteLine(IDebugEntity entity);
+    }
+}

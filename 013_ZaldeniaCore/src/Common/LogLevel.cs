@@ -1,0 +1,9 @@
+namespace Zaldenia.Core.Common
+{
+    public enum LogLevel
+    {
+        Info = 0,
+        Warning = 1,
+        Error = 2
+    }
+}

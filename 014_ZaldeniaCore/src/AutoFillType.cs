@@ -1,0 +1,11 @@
+namespace Zaldenia.Core
+{
+    public enum AutoFillType
+    {
+        None,
+        Username,
+        Password,
+        NewPassword,
+        OneTimeCode,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zaldenia.Core.BL.Sections
+{
+    public class MultiLineSectionItem : InputSectionItem
+    {
+		public int NumberOfLines { get; set; }
+	}
+}

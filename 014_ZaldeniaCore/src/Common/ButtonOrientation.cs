@@ -1,0 +1,8 @@
+namespace Zaldenia.Core.Common
+{
+    public enum ButtonOrientation
+    {
+        Horizontal,
+        Vertical
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+namespace Zaldenia.Core
+{
+    public enum DateTimeType
+    {
+        DateTime,
+        Date,
+        Time
+    }
+}

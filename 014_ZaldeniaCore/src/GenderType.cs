@@ -1,0 +1,9 @@
+namespace Zaldenia.Core
+{
+    public enum GenderType
+    {
+        Male,
+        Female,
+        Other
+    }
+}

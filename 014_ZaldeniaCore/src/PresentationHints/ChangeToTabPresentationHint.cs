@@ -1,0 +1,18 @@
+using System;
+using MvvmCross.ViewModels;
+
+namespace Zaldenia.Core.PresentationHints
+{
+    public class ChangeToTabPresentationHint : MvxPresentationHint
+    {
+        public Type TargetViewModelType { get; set; }
+        public string GroupName { get; set; }
+
+        public ChangeToTabPresentationHint(Type targetViewModelType, string groupName)
+            : base()
+        {
+            TargetViewModelType = targetViewModelType;
+            GroupName = groupName;
+        }
+    }
+}

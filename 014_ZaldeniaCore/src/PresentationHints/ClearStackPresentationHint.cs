@@ -1,0 +1,9 @@
+using MvvmCross.ViewModels;
+
+namespace Zaldenia.Core.PresentationHints
+{
+    public class ClearStackPresentationHint : MvxPresentationHint
+    {
+        public ClearStackPresentationHint() : base() { }
+    }
+}

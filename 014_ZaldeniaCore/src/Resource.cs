@@ -1,0 +1,5 @@
+namespace Zaldenia.Core
+{
+    public class Resource : _Microsoft.Android.Resource.Designer.Resource { }
+
+}

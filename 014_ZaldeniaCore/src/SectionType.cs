@@ -1,0 +1,8 @@
+namespace Zaldenia.Core
+{
+    public enum SectionType
+    {
+        Default,
+        Custom
+    }
+}

@@ -1,0 +1,15 @@
+using MvvmCross.ViewModels;
+
+namespace Zaldenia.Core.ViewModels
+{
+    public class ViewModel<TParameterType> : ViewModel, IMvxViewModel<TParameterType>
+    {
+        public ViewModel()
+        {
+        }
+
+        public virtual void Prepare(TParameterType parameter)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Zaldenia.Core
+{
+    public enum WizardType
+    {
+        Regular,
+        Terms,
+        Login,
+        Register,
+        Custom
+    }
+}

@@ -1,0 +1,8 @@
+namespace Zaldenia.Core.RestApi.BL.Exceptions;
+
+public class NoContentException : Exception
+{
+    public NoContentException()
+    {
+    }
+}

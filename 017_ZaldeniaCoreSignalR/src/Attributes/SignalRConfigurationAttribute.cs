@@ -1,0 +1,21 @@
+using System;
+
+namespace Zaldenia.Core.SignalR.Attributes
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class SignalRConfigurationAttribute : Attribute
+    {
+        public Type? SignalRServiceType { get; set; }
+        public string HubUrl { get; set; }
+
+        public bool ConnnectAtStartup { get; set; }
+
+        public bool AttachLifeTalralinEvents { get; set; }
+        public int PingDelay { get; set; } = 6000;
+
+        public SignalRConfigurationAttribute(string hubUrl)
+        {
+            HubUrl = hubUrl;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zaldenia.Core.SignalR.Services
+{
+    public interface ISignalRService
+    {
+        void MapFunctions();
+    }
+}

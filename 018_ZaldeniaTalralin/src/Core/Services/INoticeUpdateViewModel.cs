@@ -1,0 +1,8 @@
+using MvvmCross.ViewModels;
+
+namespace Zaldenia.Talralin.Core.Services;
+
+public interface INoticeUpdateViewModel : IMvxViewModel
+{
+    void NoticeUpdated();
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Linq;
+using Zaldenia.Core;
+using Zaldenia.Core.Data;
+using Zaldenia.Core.DiResolver;
+using MvvmCross;
+using Zaldenia.Core.Services;
+using Zaldenia.Talralin.Core.DAL;
+using Zaldenia.Core.Attributes;
+
+namespace Zaldenia.Talralin.Core.Services;
+
+[System.Diagnostics.CodeAnalysis.SuppressMessage("ReSharper", "StringLiteralTypo")]
+public class WelcomeService : BaseService
+{
+	private readonly Random Random = new();
+
+	public string GetWelcomeMessage()
+	{
+		var languageCode = LoginData.LanguageCode;
+		var welcomeCount = TranslationService.GetTranslations().Where(i => i.Key.Contains("WelcomeMessage_") && i.LanguageCode == languageCode).Count();
+
+		var key = $"WelcomeMessage_{Random.Next(0, welcomeCount)}";
+
+		var translation = key.Translate();
+		return translation;
+	}
+}

@@ -1,0 +1,13 @@
+using Zaldenia.Core.GraphQl.Attributes;
+using Newtonsoft.Json;
+
+namespace Zaldenia.Talralin.Server.Common;
+
+[JsonConverter(typeof(TolerantEnumConverter))]
+public enum AuthType
+{
+    EmailAddress,
+
+    Google,
+    Facebook
+}

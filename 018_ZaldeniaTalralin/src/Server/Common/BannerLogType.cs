@@ -1,0 +1,11 @@
+using Zaldenia.Core.GraphQl.Attributes;
+using Newtonsoft.Json;
+
+namespace Zaldenia.Talralin.Server.Common;
+
+[JsonConverter(typeof(TolerantEnumConverter))]
+public enum BannerLogType
+{
+    Clicks,
+    Views
+}

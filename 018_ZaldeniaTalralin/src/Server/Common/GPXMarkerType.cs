@@ -1,0 +1,12 @@
+using Zaldenia.Core.GraphQl.Attributes;
+using Newtonsoft.Json;
+
+namespace Zaldenia.Talralin.Server.Common;
+
+[JsonConverter(typeof(TolerantEnumConverter))]
+public enum GPXMarkerType
+{
+    Start,
+    WayPoint,
+    Finish
+}

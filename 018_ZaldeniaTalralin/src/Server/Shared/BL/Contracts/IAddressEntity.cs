@@ -1,0 +1,7 @@
+namespace Zaldenia.Talralin.Server.Shared.BL.Contracts
+{
+    public interface IAddressEntity
+    {
+        string AddressId { get; }
+    }
+}

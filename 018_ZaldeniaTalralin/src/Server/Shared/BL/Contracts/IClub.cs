@@ -1,0 +1,7 @@
+namespace Zaldenia.Talralin.Server.Shared.BL.Contracts
+{
+    public interface IClub
+    {
+        string ClubId { get; set; }
+    }
+}
