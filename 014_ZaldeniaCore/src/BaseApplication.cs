@@ -33,6 +33,8 @@ namespace Zaldenia.Core
 
         internal static void Log(string input)
         {
+            if (Modules.IsDebug)
+                Modules.Debug?.WriteLine(BL.DebugEntity.New(input));
         }
     }
 
@@ -73,7 +75,6 @@ namespace Zaldenia.Core
 
             Register<IInteractionsService, InteractionService>();
             Register<ITranslationService, TranslationService>();
-            Register<ILogService, LogService>();
             Register<IDialogService, DialogService>();
 
             RegisterLazy<IPreferences>(() => Preferences.Default);

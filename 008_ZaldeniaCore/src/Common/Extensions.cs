@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace Zaldenia.Core.Common
 {
-    public static class Extensions
+    public static partial class Extensions
     {
         /// <summary>
         /// Gets the available data types within the application

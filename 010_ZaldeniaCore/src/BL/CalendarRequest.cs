@@ -1,6 +1,6 @@
 using System;
 using Zaldenia.Core.BL.Contracts;
-using Zaldenia.Core.Modules;
+using static Zaldenia.Core.Modules;
 
 namespace Zaldenia.Core.BL
 {

@@ -5,7 +5,10 @@ namespace Zaldenia.Core.BL;
 public enum LogType
 {
     Event = 0,
-    Screen = 1
+    Screen = 1,
+    Default = 2,
+    Error = 3,
+    NeedsDisplay = 4
 }
 public class LogEventArgs : EventArgs
 {

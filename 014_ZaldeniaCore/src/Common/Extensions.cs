@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Zaldenia.Core.Common
 {
-	public static class Extensions
+	public static partial class Extensions
 	{
 		public static T GetItem<T>(this IEnumerable<IListItem> items, string id) where T : class, IListItem
 		{

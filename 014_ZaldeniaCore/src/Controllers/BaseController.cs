@@ -1,5 +1,4 @@
 using Zaldenia.Core.Controllers.Contracts;
-using Zaldenia.Core.IoC;
 using Zaldenia.Core.Module;
 using Zaldenia.Core.DL.Contracts;
 

@@ -8,7 +8,7 @@ namespace Zaldenia.Core.Controllers
     public class GpsController
     {
         
-        public static IGpsService Instance => DiResolver.ResolveSingleton<IGpsService>();
+        public static IGpsService Instance => Modules.DependencyResolver.Resolve<IGpsService>();
         #region Properties
         [Obsolete("Use DiResolver", true)] public bool Started { get; private set; }
         [Obsolete("Use DiResolver", true)] public GpsType State { get; private set; }

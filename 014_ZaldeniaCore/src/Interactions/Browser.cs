@@ -1,6 +1,6 @@
 using Zaldenia.Core.Services;
 using Zaldenia.Core.Services.Events;
-using Zaldenia.Core.Modules;
+using static Zaldenia.Core.Modules;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.ApplicationModel;
 using System;

@@ -1,4 +1,5 @@
 using MvvmCross.ViewModels;
+using Zaldenia.Core.ViewModels.Contracts;
 
 namespace Zaldenia.Core.ViewModels
 {

@@ -22,11 +22,9 @@ using Zaldenia.Core.BL;
 using Zaldenia.Core.Services.Events;
 using Zaldenia.Core.Services.Platform;
 using Microsoft.Maui.Devices;
-using Microsoft.Maui.Media;
 using Microsoft.Maui.ApplicationModel;
 using MvvmCross;
 using Microsoft.Extensions.Logging;
-using Microsoft.Maui.ApplicationModel.Communication;
 using System.Collections.Concurrent;
 
 namespace Zaldenia.Core.ViewModels

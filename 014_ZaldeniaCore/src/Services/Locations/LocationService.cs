@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Zaldenia.Core.BL;
 using Zaldenia.Core.Commands;
-using Zaldenia.Core.Modules;
+using static Zaldenia.Core.Modules;
 using Zaldenia.Core.ViewModels.Contracts;
 using MvvmCross;
 using Microsoft.Maui.Devices;

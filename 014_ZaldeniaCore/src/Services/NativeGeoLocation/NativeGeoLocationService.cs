@@ -5,7 +5,7 @@ using Location = Zaldenia.Core.BL.Location;
 
 namespace Zaldenia.Core.Services.NativeGeoLocation
 {
-    public class NativeGeoLocationService : Contracts.INativeGeoLocationService
+    public class NativeGeoLocationService : Locations.Contracts.INativeGeoLocationService
     {
         public Task<GeoLocationData> Get(Location location) => DoGet(location);
 

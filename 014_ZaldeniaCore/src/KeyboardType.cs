@@ -1,0 +1,16 @@
+namespace Zaldenia.Core
+{
+    public enum KeyboardType
+    {
+        Default = 0,
+        Email,
+        Secure,
+        DecimalPad,
+        NamePhone,
+        Numbers,
+        NumbersAndPunctuation,
+        Phone,
+        Url,
+        WebSearch
+    }
+}

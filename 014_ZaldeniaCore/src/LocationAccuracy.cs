@@ -1,0 +1,8 @@
+namespace Zaldenia.Core
+{
+    public enum LocationAccuracy
+    {
+        Lower = 0,
+        Medium
+    }
+}

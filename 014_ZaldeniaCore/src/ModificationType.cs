@@ -1,0 +1,9 @@
+namespace Zaldenia.Core
+{
+    public enum ModificationType
+    {
+        Add = 0,
+        Edit = 1,
+        Delete = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace Zaldenia.Core
+{
+    public enum SectionsLoadPosition
+    {
+        WithLoadTaskStart = 0,
+        WithLoadTaskTermination
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zaldenia.Core.Services.Contracts
+{
+    /// <summary>An object whose [Translate] properties SetTranslations fills.</summary>
+    public interface ITranslatable
+    {
+    }
+}

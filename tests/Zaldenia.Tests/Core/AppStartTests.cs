@@ -1,0 +1,101 @@
+using MvvmCross;
+using Zaldenia.Core;
+using Zaldenia.Core.BL;
+using Zaldenia.Core.Commands;
+using Zaldenia.Core.Controllers;
+using Zaldenia.Core.Services;
+using Zaldenia.Core.ViewModels;
+using Xunit;
+
+namespace Zaldenia.Tests.Core;
+
+public class PageViewModel : ViewModel;
+
+public class ParameterViewModel : ViewModel<string>
+{
+    public string Parameter { get; private set; }
+    public override void Prepare(string parameter) => Parameter = parameter;
+}
+
+public class AppStartTests
+{
+    [Fact]
+    public async Task App_start_registers_services_loads_modules_and_leaves_the_splash()
+    {
+        var setup = await TestSetup.Start(typeof(RecordingAppCenter));
+
+        Assert.IsType<InteractionService>(Mvx.IoCProvider.Resolve<IInteractionsService>());
+        Assert.Contains(typeof(ZaldeniaCore).Assembly, Modules.LoadedAssemblies);
+        Assert.Contains(typeof(RecordingAppCenter).Assembly, Modules.LoadedAssemblies);
+        Assert.IsType<TestCoreConfigurationAttribute>(ZaldeniaCore.Configuration);
+        Assert.IsType<TestSplashViewModel>(setup.Presenter.Shown[0]);
+    }
+
+    [Fact]
+    public async Task Translations_come_from_the_embedded_file_in_the_current_language()
+    {
+        var setup = await TestSetup.Start();
+        var unknown = new List<string>();
+        Mvx.IoCProvider.Resolve<ITranslationService>().OnUnknownTranslateFound += (s, key) => unknown.Add(key);
+        Modules.IsDebug = true;
+        try
+        {
+            Assert.Equal("Sluiten", "Common_Close".Translate());
+            Assert.Equal("Close", "Common_Close".Translate("en"));
+            Assert.Equal("Sluiten", ((ViewModel)setup.Presenter.Shown[0]).C_Close.Text);
+            Assert.Equal("Missing_Key", "Missing_Key".Translate());
+            Assert.Equal(["Missing_Key"], unknown);
+        }
+        finally
+        {
+            Modules.IsDebug = false;
+        }
+    }
+
+    [Fact]
+    public async Task Logged_events_and_errors_reach_the_app_center_modules()
+    {
+        await TestSetup.Start(typeof(RecordingAppCenter));
+        var appCenter = Modules.GetModule<RecordingAppCenter>();
+        var error = new InvalidOperationException("sync failed");
+
+        LogController.Log(this, "Ride_Opened", null, LogType.Event);
+        Modules.LogService.Log(this, "Sync", error, LogType.Error);
+
+        Assert.Contains("Ride_Opened", appCenter.Events);
+        Assert.Same(error, appCenter.Errors.Last());
+    }
+
+    [Fact]
+    public async Task Navigation_shows_closes_and_clears_the_stack_but_keeps_the_splash()
+    {
+        var setup = await TestSetup.Start();
+        var navigation = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
+
+        Assert.True(await navigation.Navigate<PageViewModel>());
+        Assert.True(await navigation.Navigate<ParameterViewModel, string>("ride-7"));
+        var page = navigation.GetViewModel<PageViewModel>();
+        Assert.Equal("ride-7", navigation.GetViewModel<ParameterViewModel>().Parameter);
+        Assert.Contains(page, setup.Presenter.Shown);
+
+        Assert.True(await navigation.Close(navigation.GetViewModel<ParameterViewModel>()));
+        Assert.Null(navigation.GetViewModel<ParameterViewModel>());
+
+        navigation.ClearStack();
+        Assert.IsType<TestSplashViewModel>(Assert.Single(navigation.Stack));
+    }
+
+    [Fact]
+    public async Task A_raised_dialog_is_shown_and_its_commands_run()
+    {
+        var setup = await TestSetup.Start();
+        var ran = false;
+
+        Mvx.IoCProvider.Resolve<IDialogService>().RaiseDialog("Title", "Body", new ZaldeniaCommand(p => ran = true) { Text = "Ok" });
+
+        var dialog = await Wait.For(() => setup.Presenter.Shown.OfType<DialogViewModel>().FirstOrDefault());
+        Assert.Equal(("Title", "Body"), (dialog.Title, dialog.Body));
+        dialog.Commands.Single().Execute();
+        Assert.True(ran);
+    }
+}
