@@ -1,7 +1,6 @@
 using Zaldenia.Core.Controllers.Contracts;
 using Zaldenia.Core.Firebase.Analytics.Attributes;
 using Zaldenia.Core.Firebase.Analytics.Services;
-using Zaldenia.Core.Modules;
 using System;
 using System.Linq;
 using System.Reflection;

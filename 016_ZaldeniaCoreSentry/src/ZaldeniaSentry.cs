@@ -39,9 +39,11 @@ namespace Zaldenia.Core.Sentry
                     if(!(Configuration?.EnableUnobservedTaskException ?? false))
                         options.DisableUnobservedTaskExceptionCapture();
 
+#if ANDROID
                     options.Native.EnableRootCheck = false;
                     options.Native.EnableNdk = false;
                     options.Native.EnableNetworkEventBreadcrumbs = false;
+#endif
                     options.SetBeforeSend(@event =>
                     {
                         if (@event.Exception == null)

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reflection;
 using Zaldenia.Core.Controllers;
 using Zaldenia.Core.Controllers.Contracts;
-using Zaldenia.Core.Models;
 using Zaldenia.Core.SignalR.Attributes;
 using Zaldenia.Core.SignalR.Data;
 using Zaldenia.Core.SignalR.Services;
@@ -99,7 +98,7 @@ namespace Zaldenia.Core.SignalR
                 throw new InvalidOperationException("SignalR service not found");
             }
 
-            var serviceByInterface = DependencyResolver?.Resolve(signalrService);
+            var serviceByInterface = DependencyResolver?.CanResolve(signalrService) == true ? DependencyResolver.Resolve(signalrService) : null;
             if (serviceByInterface is BaseSignalRService i)
             {
                 Service = i;

@@ -4,6 +4,8 @@ namespace Zaldenia.Core.Common
     {
         Info = 0,
         Warning = 1,
-        Error = 2
+        Error = 2,
+        Critical = 3,
+        Default = 4
     }
 }
