@@ -4,6 +4,7 @@ using Zaldenia.Core;
 using Zaldenia.Core.AppCenter;
 using Zaldenia.Core.AppCenter.Attributes;
 using Zaldenia.Core.Common;
+using Microsoft.Maui.Devices;
 using Xunit;
 
 namespace Zaldenia.Tests.ModuleTests;
@@ -39,5 +40,12 @@ public class AppCenterTests
         Assert.Same(properties, tracked.Properties);
         Assert.Equal([attachment], tracked.Attachments);
         Assert.Contains(("Ride_Opened", properties), Analytics.Events);
+    }
+
+    [Fact]
+    public async Task Without_debugging_the_module_starts_with_the_release_key()
+    {
+        Assert.True(await new ZaldeniaAppCenter(DeviceInfo.Current).TryLoad(typeof(AppCenterSettings).Assembly, Modules.DependencyResolver));
+        Assert.Equal("release-key", Microsoft.AppCenter.AppCenter.AppSecret);
     }
 }

@@ -90,13 +90,17 @@ public class TestAppService : AppService;
 public class RideHub : Hub
 {
     public static readonly ConcurrentQueue<PingRequest> Pings = new();
+    public static string PingError;
+    public static int Subscribes;
     private static readonly List<RideUpdate> Sent = [];
+
+    public void Subscribe() => Interlocked.Increment(ref Subscribes);
 
     public Task Ping(PingRequest request)
     {
         Pings.Enqueue(request);
         lock (Sent)
-            return Clients.Caller.SendAsync("Ping", new PingResponse { ClientMissedMessages = Sent.Any(m => m.TimeStamp > request.LastKnownMessageDateTime), TimeStamp = DateTime.Now });
+            return Clients.Caller.SendAsync("Ping", new PingResponse { Error = Interlocked.Exchange(ref PingError, null), ClientMissedMessages = Sent.Any(m => m.TimeStamp > request.LastKnownMessageDateTime), TimeStamp = DateTime.Now });
     }
 
     public Task FetchLastRequests(DateTime since)
@@ -151,6 +155,14 @@ public class SignalRTests(SignalRFixture fixture) : IClassFixture<SignalRFixture
         await Wait.For(() => Service.LastPingReceived > default(DateTime) ? Service : null);
         Assert.True(Service.ConnectionActive);
         Assert.NotEmpty(RideHub.Pings);
+    }
+
+    [Fact]
+    public async Task A_ping_error_makes_the_client_subscribe_again()
+    {
+        RideHub.PingError = "Unsubscribed";
+        await Service.Ping();
+        await Wait.For(() => RideHub.Subscribes > 0 ? Service : null);
     }
 
     [Fact]
