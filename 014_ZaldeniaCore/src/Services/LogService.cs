@@ -1,7 +1,6 @@
 using Contracts = Zaldenia.Core.Controllers.Contracts;
 using Zaldenia.Core.Controllers;
 using Zaldenia.Core.BL;
-using Zaldenia.Core.Common;
 using Zaldenia.Core.DL.Contracts;
 
 namespace Zaldenia.Core.Services
@@ -18,9 +17,9 @@ namespace Zaldenia.Core.Services
             foreach (var appCenter in Modules.GetModules<IAppCenterModule>())
             {
                 if (e.Type == LogType.Error)
-                    appCenter.TrackError(e.Value as Exception ?? new Exception($"{e.Key}: {e.Value}"), LogLevel.Error);
+                    appCenter.TrackError(e.Value as Exception ?? new Exception($"{e.Key}: {e.Value}"));
                 else
-                    appCenter.TrackEvent($"{e.Key}", LogLevel.Info, e.Value == null ? null : new Dictionary<string, string> { { "Value", $"{e.Value}" } });
+                    appCenter.TrackEvent($"{e.Key}", e.Value == null ? null : new Dictionary<string, string> { { "Value", $"{e.Value}" } });
             }
         }
 
