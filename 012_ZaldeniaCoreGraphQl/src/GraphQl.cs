@@ -26,6 +26,8 @@ namespace Zaldenia.Core.GraphQl
 
         internal static Assembly CoreAssembly { get; private set; }
 
+        internal static ApiBase.Services.IQueryCacheService QueryCacheService { get; private set; }
+
         private GraphQlConfigurationAttribute GetConfiguration()
         {
             if (CoreAssembly == null)
@@ -48,6 +50,7 @@ namespace Zaldenia.Core.GraphQl
             Configuration = GetConfiguration();
             
             await (Configuration?.GetQueryStorageService()?.Initialize()??Task.CompletedTask) ;
+            QueryCacheService = Configuration?.GetQueryCacheService();
 
             return true;
         }

@@ -7,5 +7,8 @@ namespace Zaldenia.Core.ApiBase.Common
         OnlineFaulted = 20,
         OnlineNotChanged = 30,
         Online = 40,
+        Local = Offline,
+        NetworkException = OfflineNoInternet,
+        OnlineQueryFailed = OnlineFaulted,
     }
 }

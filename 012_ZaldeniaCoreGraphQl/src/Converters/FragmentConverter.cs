@@ -47,6 +47,7 @@ namespace Zaldenia.Core.GraphQl.Converters
                 return jObject.ToObject(objectType);
             }
         }
+        public override bool CanWrite => false;
         public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer) { }
     }
 }

@@ -50,7 +50,7 @@ namespace Zaldenia.Core.GraphQl.SAL
         {
             try
             {
-                if (Modules.IsDebug && GraphQl.Configuration?.LogLevel >= LogLevel.All)
+                if (Modules.IsDebug && GraphQl.Configuration?.LogLevel >= Common.GraphQlLogLevel.All)
                 {
                     var strLog = new IO.StreamReader(stream).ReadToEnd();
                     stream = new IO.MemoryStream(Encoding.UTF8.GetBytes(strLog));

@@ -8,7 +8,6 @@ using Zaldenia.Core.RestApi.BL.Exceptions;
 using Zaldenia.Core.RestApi.Common;
 using Zaldenia.Core.RestApi.SAL.Realtime;
 using Zaldenia.Core.RestApi.SAL.Requests;
-using Zaldenia.Core.Modules;
 using Newtonsoft.Json;
 using System.Net.Http.Headers;
 using System.Reflection;
@@ -57,7 +56,7 @@ public abstract class BaseRestClient
             QueryStorageService = new QueryStorageService();
         }
 
-        if (Options.HasFlag(RestApiOptions.EnableStorageCaching))
+        if (Options.HasFlag(RestApiOptions.EnableCaching))
         {
             QueryCacheService = new QueryCacheService(
                 CreateDefaultCacheSettings,
@@ -300,9 +299,9 @@ public abstract class BaseRestClient
                     .Assembly
                     .GetType("System.Net.Http.Headers.HeaderDescriptor")
                     .GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)
-                    .First();
+                    .First(c => c.GetParameters().Length == 2);
 
-                var headerDescriptor = headerDescriptorCtor.Invoke([key]);
+                var headerDescriptor = headerDescriptorCtor.Invoke([key, true]);
 
                 methods
                     .First(i => i.Name == "TryAddWithoutValidation" && i.GetParameters().Length == 2)
@@ -425,7 +424,7 @@ public abstract class BaseRestClient
                     if (settings is { ShadowFetchOnlineFirst: true })
                     {
                         var offlineResult = await result;
-                        result = onlineTask.ContinueWith((task) => task.IsFaulted ? offlineResult : task.Result);
+                        result = onlineTask.ContinueWith((task) => task.IsFaulted || task.Result == null ? offlineResult : task.Result);
                     }
                 }
                 else

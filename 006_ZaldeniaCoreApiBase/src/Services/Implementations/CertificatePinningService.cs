@@ -18,10 +18,11 @@ public class CertificatePinningService : ICertificatePinningService
         {
             ServerCertificateCustomValidationCallback = (message, cert, chain, errors) =>
             {
-                certificate = cert;
-
                 if (errors == SslPolicyErrors.None && cert.SubjectName.Name != null && cert.SubjectName.Name.Contains(subject) && !IsSelfSigned(cert))
+                {
+                    certificate = cert;
                     return true; // we return true here, since we only need the certificate
+                }
 
                 return false;
             }
@@ -30,7 +31,7 @@ public class CertificatePinningService : ICertificatePinningService
         using (HttpClient client = new HttpClient(handler))
             try
             {
-                Task webTask = webAction();
+                Task webTask = client.GetAsync("https://" + host);
 
                 while (!webTask.IsCompleted && !webTask.IsFaulted && certificate == null)
                     await Task.Delay(50);
@@ -51,6 +52,8 @@ public class CertificatePinningService : ICertificatePinningService
     public async Task<bool> Pin(string host, string subject, Func<Task> webAction)
     {
         X509Certificate2 certificate = await DownloadCertificate(host, subject, webAction);
+        if (certificate != null)
+            await webAction();
         return certificate != null;
     }
 }

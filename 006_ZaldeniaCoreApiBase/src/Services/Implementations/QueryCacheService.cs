@@ -77,7 +77,7 @@ public class QueryCacheService : BaseApiService, IQueryCacheService
         lock (CacheEntries)
             CacheEntries.Add(entry);
 
-        if (input.CacheSettings is { AllowFileCache: true })
+        if (config.AllowFileCache)
             AddToStorage<TResult>(entry);
 
         OnDataChanged(input, task, oldData);
@@ -110,7 +110,7 @@ public class QueryCacheService : BaseApiService, IQueryCacheService
         var key = GetKey<TResult>(input);
         lock (CacheEntries)
             entry = CacheEntries.OrderByDescending(i => i.ExpiresOn).FirstOrDefault(e => e.Key == key && e.Task is { IsFaulted: false });
-        if (entry == null && input.CacheSettings is { AllowFileCache: true })
+        if (entry == null && (input.CacheSettings ?? GetSettings<TResult>()).AllowFileCache)
             entry = FetchFromStorage<TResult>(input);
         return entry;
     }
@@ -120,7 +120,7 @@ public class QueryCacheService : BaseApiService, IQueryCacheService
         var key = GetKey<T>(input);
         lock (CacheEntries)
             CacheEntries.RemoveAll(entry => entry.Key == key || entry.ExpiresOn <= DateTime.Now || entry.Task.IsFaulted);
-        if (input.CacheSettings is { AllowFileCache: true })
+        if ((input.CacheSettings ?? GetSettings<T>()).AllowFileCache)
             QueryStorageService?.Remove<T>(input);
     }
 
