@@ -16,7 +16,7 @@ namespace Zaldenia.Core
         private static readonly List<IModule> LoadedModules = new();
         private static readonly List<Assembly> Assemblies = new();
 
-        public static IDependencyResolver DependencyResolver { get; set; }
+        public static IDependencyResolver DependencyResolver { get; set; } = new Services.DependencyService();
 
         public static ILogService LogService { get; set; }
 

@@ -101,8 +101,31 @@ namespace Microsoft.Maui.ApplicationModel
         }
     }
 
+    /// <summary>The activity on top: Init(Application) follows the activities' lifecycle, Init(Activity, Bundle) sets it.</summary>
     public static class Platform
     {
         public static Android.App.Activity CurrentActivity { get; set; }
+
+        public static void Init(Android.App.Application application) => application.RegisterActivityLifecycleCallbacks(new ActivityTracker());
+
+        public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle) => CurrentActivity = activity;
+
+        /// <summary>Essentials' own permission requests wait here; the stand-in makes none.</summary>
+        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
+
+        private class ActivityTracker : Android.App.Application.IActivityLifecycleCallbacks
+        {
+            public void OnActivityCreated(Android.App.Activity activity, Android.OS.Bundle savedInstanceState) => CurrentActivity = activity;
+            public void OnActivityResumed(Android.App.Activity activity) => CurrentActivity = activity;
+            public void OnActivityDestroyed(Android.App.Activity activity)
+            {
+                if (CurrentActivity == activity)
+                    CurrentActivity = null;
+            }
+            public void OnActivityPaused(Android.App.Activity activity) { }
+            public void OnActivitySaveInstanceState(Android.App.Activity activity, Android.OS.Bundle outState) { }
+            public void OnActivityStarted(Android.App.Activity activity) { }
+            public void OnActivityStopped(Android.App.Activity activity) { }
+        }
     }
 }

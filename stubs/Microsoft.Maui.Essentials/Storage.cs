@@ -43,4 +43,42 @@ namespace Microsoft.Maui.Storage
         public static string CacheDirectory => Folder("cache");
         public static string AppDataDirectory => Folder("files");
     }
+
+    public class FilePickerFileType(IDictionary<Microsoft.Maui.Devices.DevicePlatform, IEnumerable<string>> fileTypes)
+    {
+        public IEnumerable<string> Value => fileTypes.TryGetValue(Microsoft.Maui.Devices.DeviceInfo.Platform, out var types) ? types : [];
+    }
+
+    public class PickOptions
+    {
+        public FilePickerFileType FileTypes { get; set; }
+        public string PickerTitle { get; set; }
+    }
+
+    public class FileResult(string fullPath)
+    {
+        public string FullPath { get; } = fullPath;
+        public string FileName => Path.GetFileName(FullPath);
+        public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
+    }
+
+    /// <summary>Opens the device's document picker for a result; the file the user picks comes back, or null when cancelled.</summary>
+    public static class FilePicker
+    {
+        public static Task<FileResult> PickAsync(PickOptions options = null)
+        {
+            var activity = (AndroidX.Activity.ComponentActivity)Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
+            var picked = new TaskCompletionSource<FileResult>();
+            var intent = new Android.Content.Intent(Android.Content.Intent.ActionOpenDocument).AddCategory(Android.Content.Intent.CategoryOpenable)
+                .SetType("*/*").PutExtra("android.intent.extra.MIME_TYPES", options?.FileTypes?.Value.ToArray() ?? []);
+            activity.RegisterForActivityResult(new AndroidX.Activity.Result.Contract.ActivityResultContracts.StartActivityForResult(), new Picked(picked)).Launch(intent);
+            return picked.Task;
+        }
+
+        private class Picked(TaskCompletionSource<FileResult> picked) : Java.Lang.Object, AndroidX.Activity.Result.IActivityResultCallback
+        {
+            public void OnActivityResult(Java.Lang.Object result) =>
+                picked.TrySetResult(result is AndroidX.Activity.Result.ActivityResult { ResultCode: (int)Android.App.Result.Ok, Data.Data.Path: { } path } ? new FileResult(path) : null);
+        }
+    }
 }

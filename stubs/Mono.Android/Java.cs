@@ -1,4 +1,4 @@
-// Stand-in for the Java side of Mono.Android (Java.Lang, Java.Util): plain managed objects, no JVM.
+// Stand-in for the Java side of Mono.Android (Java.Lang, Java.IO, Java.Util, Java.Interop): plain managed objects, no JVM.
 namespace Java.Lang
 {
     public class Object : IDisposable
@@ -16,6 +16,48 @@ namespace Java.Lang
 
         protected virtual void Dispose(bool disposing) { }
     }
+
+    public class Throwable(string message = null) : System.Exception(message);
+    public class Exception(string message = null) : Throwable(message);
+    public class RuntimeException(string message = null) : Exception(message);
+    public class IllegalStateException(string message = null) : RuntimeException(message);
+    public class IllegalArgumentException(string message = null) : RuntimeException(message);
+}
+
+namespace Java.IO
+{
+    /// <summary>A file on this machine's disk.</summary>
+    public class File : Java.Lang.Object
+    {
+        public File(string path) => Path = System.IO.Path.GetFullPath(path);
+        public File(File parent, string child) : this(System.IO.Path.Combine(parent.Path, child)) { }
+
+        public string Path { get; }
+        public string AbsolutePath => Path;
+        public string Name => System.IO.Path.GetFileName(Path);
+        public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
+
+        public bool Delete()
+        {
+            if (!System.IO.File.Exists(Path))
+                return false;
+            System.IO.File.Delete(Path);
+            return true;
+        }
+
+        public bool SetReadable(bool readable) => Exists();
+
+        public static File CreateTempFile(string prefix, string suffix, File directory)
+        {
+            var folder = directory?.Path ?? System.IO.Path.GetTempPath();
+            Directory.CreateDirectory(folder);
+            var path = System.IO.Path.Combine(folder, prefix + Guid.NewGuid().ToString("N")[..12] + (suffix ?? ".tmp"));
+            System.IO.File.WriteAllBytes(path, []);
+            return new File(path);
+        }
+
+        public override string ToString() => Path;
+    }
 }
 
 namespace Java.Util
@@ -31,9 +73,22 @@ namespace Java.Util
     }
 }
 
+namespace Java.Interop
+{
+    /// <summary>Marks a static method whose result Java reads as a field (a Parcelable's CREATOR).</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class ExportFieldAttribute(string name) : Attribute
+    {
+        public string Name { get; } = name;
+    }
+}
+
 namespace Android.Runtime
 {
     public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+    public sealed class GeneratedEnumAttribute : Attribute { }
 }
 
 namespace _Microsoft.Android.Resource.Designer

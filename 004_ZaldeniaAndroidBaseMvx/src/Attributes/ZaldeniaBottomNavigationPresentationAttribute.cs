@@ -1,7 +1,6 @@
 using Zaldenia.Android.Base.Mvx.Common;
 using Zaldenia.Android.Base.Mvx.Contracts;
 using Zaldenia.Android.Base.Mvx.Flyout;
-using Zaldenia.Android.Base.Mvx.Tab;
 using Zaldenia.Android.Base.Mvx.Views.Contracts;
 using MvvmCross.Platforms.Android.Presenters;
 using MvvmCross.Platforms.Android.Presenters.Attributes;

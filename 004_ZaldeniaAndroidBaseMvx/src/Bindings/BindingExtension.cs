@@ -1,10 +1,7 @@
-using Android.Text;
 using Android.Views;
 using Zaldenia.Android.Base.Mvx.Contracts;
-using MvvmCross.Base;
 using MvvmCross.Binding.Attributes;
 using MvvmCross.Binding.BindingContext;
-using MvvmCross.Binding.Views;
 
 namespace Zaldenia.Android.Base.Mvx.Bindings
 {

@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Views;
 using Zaldenia.Android.Base.Mvx.Contracts;
 using MvvmCross;
-using MvvmCross.Base;
 using MvvmCross.Binding;
 using MvvmCross.Binding.Attributes;
 using MvvmCross.Binding.BindingContext;

@@ -31,7 +31,7 @@ namespace Zaldenia.Android.Base.Mvx.Common
             SetColors(s, thumbColors, trackColors);
         }
 
-        public static void HideKeyboard(Context context)
+        public static void HideKeyboard(this Context context)
         {
             var inputMethodManager = (InputMethodManager)context.GetSystemService(Context.InputMethodService);
             View view = ((AppCompatActivity)context).CurrentFocus ?? new View(context);

@@ -1,7 +1,5 @@
 using Android.Views;
 using Zaldenia.Core.Services.Events;
-using Zaldenia.Core.Modules;
-using Zaldenia.Core.Contracts;
 using Zaldenia.Android.Base.Mvx.Extensions;
 
 

@@ -1,8 +1,6 @@
 using Android.OS;
 using Android.Runtime;
 using Zaldenia.Android.Base.Mvx.Extensions;
-using Zaldenia.Core.Contracts;
-using Zaldenia.Core.Modules;
 using System.Threading.Tasks;
 
 namespace Zaldenia.Android.Base.Mvx.Contracts

@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Zaldenia.Core.Mvx.Attributes;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.ViewModels;
 using Zaldenia.Android.Base.Mvx.Flyout;

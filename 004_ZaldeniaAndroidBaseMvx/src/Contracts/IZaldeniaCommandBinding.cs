@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Zaldenia.Core.Commands;
-using Zaldenia.Core.Mvx.Contracts;
 
 namespace Zaldenia.Android.Base.Mvx.Contracts
 {

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using Zaldenia.Core.BL.Contracts;
 using Zaldenia.Core.BL.List;
-using Zaldenia.Core.Extensions;
+using static Zaldenia.Core.Extensions;
 using MvvmCross.Converters;
 
 namespace Zaldenia.Android.Base.Mvx.Converters;

@@ -1,5 +1,5 @@
 using System;
-using Java.Lang;
+using Object = Java.Lang.Object;
 
 namespace Zaldenia.Android.Base.Mvx.Extensions;
 

@@ -15,7 +15,6 @@ using Zaldenia.Android.Base.Mvx.Launchers.CallbackContracts;
 using Zaldenia.Android.Base.Mvx.Managers;
 using Zaldenia.Android.Base.Mvx.Utils;
 using Zaldenia.Core;
-using Zaldenia.Core.Navigation;
 using Zaldenia.Core.Services;
 using Zaldenia.Core.Services.Events;
 using Zaldenia.Core.ViewModels;

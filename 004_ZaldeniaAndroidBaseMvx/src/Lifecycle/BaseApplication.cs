@@ -5,7 +5,7 @@ using Android.Runtime;
 using Zaldenia.Android.Base.Mvx.Contracts;
 using Zaldenia.Core;
 using Zaldenia.Core.Controllers;
-using Zaldenia.Core.Modules;
+using static Zaldenia.Core.Modules;
 using Zaldenia.Core.Services;
 using Zaldenia.Core.Services.Events;
 using Microsoft.Maui.ApplicationModel;

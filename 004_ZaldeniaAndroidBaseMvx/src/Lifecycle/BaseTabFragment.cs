@@ -13,7 +13,6 @@ using MvvmCross.Platforms.Android.Views.Fragments;
 using MvvmCross.Presenters;
 using MvvmCross.Presenters.Attributes;
 using MvvmCross.ViewModels;
-using MvvmCross.WeakSubscription;
 using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace Zaldenia.Android.Base.Mvx.Lifecycle;

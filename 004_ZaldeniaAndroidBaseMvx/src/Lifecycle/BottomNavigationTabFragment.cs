@@ -17,7 +17,6 @@ using MvvmCross.Platforms.Android.Views.Fragments;
 using MvvmCross.Presenters;
 using MvvmCross.Presenters.Attributes;
 using MvvmCross.ViewModels;
-using MvvmCross.WeakSubscription;
 
 namespace Zaldenia.Android.Base.Mvx.Lifecycle;
 

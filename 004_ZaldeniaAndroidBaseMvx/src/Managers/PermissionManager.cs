@@ -8,7 +8,7 @@ using Android.Provider;
 using Android.Runtime;
 using Zaldenia.Core;
 using Zaldenia.Core.Commands;
-using Zaldenia.Core.Modules;
+using static Zaldenia.Core.Modules;
 using Zaldenia.Core.Services;
 
 namespace Zaldenia.Android.Base.Mvx.Managers;

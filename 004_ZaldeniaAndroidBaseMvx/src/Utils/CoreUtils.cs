@@ -73,7 +73,7 @@ namespace Zaldenia.Android.Base.Mvx.Utils
             }
             catch (System.Exception e)
             {
-                Modules.AppCenter?.TrackError(e, data: new Dictionary<string, string>
+                Modules.AppCenter?.TrackError(e, properties: new Dictionary<string, string>
                 {
                     {"[Zaldenia.Android.Base.Mvx]", "Error restoring TabLayout" }
                 });

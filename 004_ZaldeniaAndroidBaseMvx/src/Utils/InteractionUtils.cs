@@ -5,7 +5,6 @@ namespace Zaldenia.Android.Base.Mvx.Utils
     using AndroidX.Fragment.App;
     using MvvmCross.Navigation;
     using MvvmCross.Platforms.Android;
-    using MvvmCross.Platforms.Android.Lifecycle;
     using MvvmCross.Platforms.Android.Presenters.Attributes;
     using MvvmCross.Platforms.Android.Views;
     using System;
@@ -33,6 +32,7 @@ namespace Zaldenia.Android.Base.Mvx.Utils
     using Zaldenia.Android.Base.Mvx.Utils;
     using Zaldenia.Android.Utils;
     using Zaldenia.Core;
+    using Zaldenia.Core.Commands;
     using Zaldenia.Core.BL.Contracts;
     using Zaldenia.Core.BL;
     using Zaldenia.Core.Common.Contracts;
@@ -50,8 +50,6 @@ namespace Zaldenia.Android.Base.Mvx.Utils
 
 
     using AndroidX.Core.Content;
-    using MvvmCross.Platforms.Android.Binding;
-    using MvvmCross.Binding.Extensions;
     using System.Text.RegularExpressions;
     using System.Security.Permissions;
 
@@ -435,6 +433,39 @@ namespace Zaldenia.Android.Base.Mvx.Utils
                 var printAdapter = webView.CreatePrintDocumentAdapter(_jobName);
                 printManager.Print(_jobName, printAdapter, new PrintAttributes.Builder().Build());
             }
+        }
+
+        /// <summary>
+        /// Shows a snackbar over the activity's coordinator layout: with the app's own BaseSnackbarLayout when it has one,
+        /// else with the message and the command as its action.
+        /// </summary>
+        public static void Snackbar(Context context, string message, SnackbarDuration duration, ZaldeniaCommand command, object customType)
+        {
+            if ((context as IBaseActivity)?.SnackbarCoordinatorLayout is not { } view)
+                return;
+
+            var length = duration switch
+            {
+                SnackbarDuration.Long => global::Google.Android.Material.Snackbar.Snackbar.LengthLong,
+                SnackbarDuration.Indefinite => global::Google.Android.Material.Snackbar.Snackbar.LengthIndefinite,
+                _ => global::Google.Android.Material.Snackbar.Snackbar.LengthShort
+            };
+            var snackbar = global::Google.Android.Material.Snackbar.Snackbar.Make(view, message, length);
+
+            var snackView = GetSnackView(context.GetType().Assembly);
+            if (snackView != null)
+            {
+                var layout = (BaseSnackbarLayout)Activator.CreateInstance(snackView, context);
+                layout.Data = new SnackbarData(message, command, customType, snackbar);
+                snackbar.View.RemoveAllViews();
+                snackbar.View.AddView(layout);
+            }
+            else if (command != null)
+            {
+                snackbar.SetAction(command.Text, v => command.Execute(customType));
+            }
+
+            snackbar.Show();
         }
 
         private static TypeInfo GetSnackView(Assembly assembly)

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Zaldenia.Android.Base.Mvx.Attributes;
 using Zaldenia.Android.Base.Mvx.Contracts;
 using Zaldenia.Android.Base.Mvx.Extensions;
-using Zaldenia.Core.Contracts;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.Presenters;
 using MvvmCross.ViewModels;

@@ -93,4 +93,10 @@ public class DependencyService : IDependencyResolver
     {
         return Mvx.IoCProvider.TryResolve(out resolved!);
     }
+
+    /// <inheritdoc />
+    public void SetCoreAssembly(System.Reflection.Assembly coreAssembly)
+    {
+        Modules.CoreAssembly = coreAssembly;
+    }
 }

@@ -34,6 +34,9 @@ namespace MvvmCross.Core
             var logFactory = CreateLogFactory();
             if (logFactory != null)
                 ioc.RegisterSingleton(logFactory);
+            var logProvider = CreateLogProvider();
+            if (logProvider != null)
+                ioc.RegisterSingleton(logProvider);
 
             var app = CreateApp();
             ioc.RegisterSingleton(app);
@@ -64,6 +67,8 @@ namespace MvvmCross.Core
         protected virtual IMvxViewsContainer CreateViewsContainer() => new MvxViewsContainer();
 
         protected virtual ILoggerFactory CreateLogFactory() => null;
+
+        protected virtual ILoggerProvider CreateLogProvider() => null;
 
         /// <summary>Pairs of view-model type and view type that the platform finds in its view assemblies.</summary>
         protected virtual IEnumerable<(Type, Type)> GetViewModelViewLookup() => [];

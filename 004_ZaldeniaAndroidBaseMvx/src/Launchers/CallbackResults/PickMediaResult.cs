@@ -1,6 +1,6 @@
 using AndroidX.Activity.Result.Contract;
-using Android.Net;
-using Java.Lang;
+using Uri = Android.Net.Uri;
+using Object = Java.Lang.Object;
 
 namespace Zaldenia.Android.Base.Mvx.Launchers.CallbackResults;
 

@@ -1,7 +1,6 @@
 using System;
 using Zaldenia.Android.Base.Mvx.Attributes;
 using Zaldenia.Android.Base.Mvx.Managers;
-using Zaldenia.Core.Mvx;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.ViewModels;
 

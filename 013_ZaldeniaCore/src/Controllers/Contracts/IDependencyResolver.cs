@@ -29,5 +29,7 @@ namespace Zaldenia.Core.Controllers.Contracts
         void RegisterType(Type t, Func<object> constructor);
 
         void RegisterType<TInterface>(Func<TInterface> constructor) where TInterface : class;
+
+        void SetCoreAssembly(System.Reflection.Assembly coreAssembly);
     }
 }

@@ -5,7 +5,7 @@ namespace Zaldenia.Android.Base.Abstractions.Modules.Biometrics
 {
     public interface IBiometrics : IModule
     {
-        Task<int> Biometrics();
+        Task<BiometricType> Biometrics();
         
         Task<bool> AuthenticateWithFingerprint(IFingerprintAuthenticationInfo info, int timeout);
     }

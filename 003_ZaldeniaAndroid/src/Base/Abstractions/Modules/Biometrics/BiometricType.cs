@@ -1,0 +1,10 @@
+namespace Zaldenia.Android.Base.Abstractions.Modules.Biometrics
+{
+    public enum BiometricType
+    {
+        None,
+        Touch,
+        Face,
+        FaceOrTouch
+    }
+}

@@ -1,0 +1,6 @@
+namespace Zaldenia.Android.Base.Mvx.Contracts
+{
+	public interface IBaseFragment
+	{
+	}
+}
