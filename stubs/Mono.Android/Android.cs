@@ -227,6 +227,7 @@ namespace Android.Content
         public string GetStringExtra(string name) => Extras.Get(name) as string;
         public bool GetBooleanExtra(string name, bool defaultValue) => Extras.Get(name) is bool b ? b : defaultValue;
         public int GetIntExtra(string name, int defaultValue) => Extras.Get(name) is int i ? i : defaultValue;
+        public Java.Lang.Object GetParcelableExtra(string name) => Extras.Get(name) as Java.Lang.Object;
 
         /// <summary>The component that would handle the intent on this device, or null when none does.</summary>
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm) => pm?.Resolve(this);

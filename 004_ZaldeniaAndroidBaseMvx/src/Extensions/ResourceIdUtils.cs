@@ -12,9 +12,7 @@ public static class ResourceIdUtils
     public static int Id(this string id)
     {
         return id
-            .OrderBy(i => i)
-            .ToList()
-            .Select((t, i) => t * (10 ^ i))
-            .Sum();
+            .OrderByDescending(i => i)
+            .Aggregate(0, (sum, t) => unchecked(sum * 10 + t)); // the sum of each t * 10 to the power of its index
     }
 }

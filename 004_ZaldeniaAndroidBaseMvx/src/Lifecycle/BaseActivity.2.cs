@@ -55,7 +55,7 @@ namespace Zaldenia.Android.Base.Mvx.Lifecycle
                 if (active.Contains(Manifest.Permission.WriteExternalStorage))
                     permission |= PermissionType.WriteFiles;
                 if (active.Contains(Manifest.Permission.ReadMediaImages))
-                    permission |= PermissionType.WriteFiles;
+                    permission |= PermissionType.ReadFiles | PermissionType.WriteFiles;
                 if (active.Contains(Manifest.Permission.AccessFineLocation) && active.Contains(Manifest.Permission.AccessNetworkState))
                     permission |= PermissionType.Location;
                 if (active.Contains(Manifest.Permission.WriteContacts))
@@ -230,6 +230,7 @@ namespace Zaldenia.Android.Base.Mvx.Lifecycle
         void RequestPermissions(RequestPermissionEventArgs args)
         {
             _requestArgs = args;
+            _permissions.Clear();
             _requestArgs.OnReRequestPermission = () => ShowSettings();
 
             var type = _requestArgs.PermissionTypes;

@@ -17,7 +17,7 @@ public abstract class BaseActivity<TViewModel, SViewModel> : BaseActivity<TViewM
     {
         if (bundle == null) return;
 
-        if(GetHashCode().Equals(bundle.GetInt(ActivityId))) return;
+        if(Application.GetHashCode().Equals(bundle.GetInt(ActivityId))) return;
         
         var navigationService = MvvmCross.Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
         
@@ -27,7 +27,7 @@ public abstract class BaseActivity<TViewModel, SViewModel> : BaseActivity<TViewM
 
     protected override void OnSaveInstanceState(Bundle outState)
     {
-        outState.PutInt(ActivityId, GetHashCode());
+        outState.PutInt(ActivityId, Application.GetHashCode());
         base.OnSaveInstanceState(outState);
     }
 }

@@ -69,7 +69,7 @@ public abstract class BottomNavigationTabFragment<TViewModel> : BaseFragment<TVi
 
             if (parentTab is not null)
             {
-                fragmentHostView = parentTab.GetType();
+                fragmentHostView = MvvmCross.Mvx.IoCProvider.Resolve<MvvmCross.Views.IMvxViewsContainer>().GetViewType(parentTab.GetType());
             }
         }
 

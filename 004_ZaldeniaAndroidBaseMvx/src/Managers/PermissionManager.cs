@@ -175,7 +175,7 @@ public class PermissionManager
                 // Specific condition to setup write setting permission
                 if (permission == global::Android.Manifest.Permission.WriteSettings && !Settings.System.CanWrite(_activity))
                 {
-                    var dialogService = DependencyResolver.Resolve<DialogService>();
+                    var dialogService = DependencyResolver.Resolve<IDialogService>();
                     dialogService.RaiseDialog("Android_Base_SystemSettings_Title".Translate(), "Android_Base_SystemSettings_Body".Translate(), new ZaldeniaCommand(RequestWriteSettings)
                     {
                         Text = "Android_Base_SystemSettings_Button".Translate()

@@ -196,15 +196,14 @@ namespace Zaldenia.Android.Base.Mvx.Utils
                 camIntent.PutExtra("android.intent.extras.CAMERA_FACING", 1);
                 camIntent.PutExtra("android.intent.extras.LENS_FACING_FRONT", 1);
 
-                if (camIntent.GetBooleanExtra("android.intent.extra.USE_FRONT_CAMERA", false))
-                    camIntent.PutExtra("android.intent.extra.USE_FRONT_CAMERA", true);
+                camIntent.PutExtra("android.intent.extra.USE_FRONT_CAMERA", true);
             }
 
             camIntent.AddFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission);
             try
             {
                 if (context is ILauncher launcher)
-                    launcher.CameraLauncher.Launch(uri);
+                    launcher.CameraLauncher.Launch(camIntent);
             }
             catch (ActivityNotFoundException ex)
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 using Zaldenia.Android.Base.Mvx.Attributes;
+using Zaldenia.Android.Base.Mvx.Common;
 using Zaldenia.Android.Base.Mvx.Contracts;
 using Zaldenia.Android.Base.Mvx.Extensions;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
@@ -30,7 +31,12 @@ public class FlyoutViewPresenter<TLeftAttribute, TMainAttribute, TRightAttribute
         var main = request.ViewModelType.GetCustomAttribute<TMainAttribute>();
         var right = request.ViewModelType.GetCustomAttribute<TRightAttribute>();
 
-        var viewResId = 0;
+        var viewResId = attribute.FlyoutPosition switch
+        {
+            FlyoutPosition.Left => ResourceIdUtils.Id(Constants.FLYOUT_LEFT_VIEW),
+            FlyoutPosition.Right => ResourceIdUtils.Id(Constants.FLYOUT_RIGHT_VIEW),
+            _ => ResourceIdUtils.Id(Constants.FLYOUT_MAIN_VIEW)
+        };
         if (left != null)
         {
             viewResId = Extensions.ResourceIdUtils.Id("flyout_left_view");
@@ -47,7 +53,7 @@ public class FlyoutViewPresenter<TLeftAttribute, TMainAttribute, TRightAttribute
         }
 
         attribute.FragmentContentId = viewResId;
-        if (main != null)
+        if (viewResId == ResourceIdUtils.Id(Constants.FLYOUT_MAIN_VIEW))
         {
             if (CurrentActivity is IFlyoutActivity flyout)
             {

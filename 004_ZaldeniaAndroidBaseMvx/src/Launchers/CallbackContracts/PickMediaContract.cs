@@ -88,9 +88,9 @@ public class TakePictureWithUriContract : ActivityResultContract
 
     public override Intent CreateIntent(Context context, Object? input)
     {
-	    var intent = new Intent(MediaStore.ActionImageCapture);
+	    var intent = input as Intent ?? new Intent(MediaStore.ActionImageCapture);
 
-        if (input is Uri uri)
+        if ((input as Uri ?? intent.GetParcelableExtra(MediaStore.ExtraOutput)) is Uri uri)
         {
 	        // Save Uri for callback
 	        _imageUri = uri;
