@@ -74,9 +74,11 @@ public class AndroidSplashViewModel : SplashViewModel
 public class HomeViewModel : ViewModel
 {
     public HomeViewModel() => Title = "Home";
+    public void Rename(string title) => Title = title;
 }
 
 public class DetailViewModel : ViewModel;
+public class RideViewModel : ViewModel;
 public class NoteViewModel : ViewModel;
 public class ConfirmViewModel : ViewModel;
 public class TabOneViewModel : ViewModel;
@@ -129,6 +131,14 @@ public class DetailActivity : BaseActivity<DetailViewModel>
 {
     protected override View InsetsLayout => null;
     protected override void CreateUi() => SetContentView(new TextView(this) { Text = "Detail" });
+}
+
+/// <summary>A screen that goes back to the splash when Android brings it back after the process was gone.</summary>
+[Activity]
+public class RideActivity : BaseActivity<RideViewModel, AndroidSplashViewModel>
+{
+    protected override View InsetsLayout => null;
+    protected override void CreateUi() => SetContentView(new TextView(this) { Text = "Ride" });
 }
 
 [MvxFragmentPresentation(ActivityHostViewModelType = typeof(HomeViewModel), FragmentContentId = HomeActivity.ContentId, AddToBackStack = true)]
