@@ -11,6 +11,8 @@ using Serilog;
 using Microsoft.Extensions.Logging;
 using Serilog.Extensions.Logging;
 using Zaldenia.Android.Base.Mvx.Contracts;
+using Zaldenia.Android.Base.Mvx.Bindings;
+using MvvmCross.Binding.Bindings.Target.Construction;
 
 namespace Zaldenia.Android.Base.Mvx.Lifecycle
 {
@@ -44,6 +46,12 @@ namespace Zaldenia.Android.Base.Mvx.Lifecycle
         }
 
         protected virtual void LoadModules() { }
+
+        protected override void FillTargetFactories(IMvxTargetBindingFactoryRegistry registry)
+        {
+            base.FillTargetFactories(registry);
+            registry.RegisterCustomBindingFactory<IZaldeniaCommandBinding>("Command", view => new ZaldeniaCommandBinding(view));
+        }
 
         protected override ILoggerProvider CreateLogProvider() => new SerilogLoggerProvider();
 
