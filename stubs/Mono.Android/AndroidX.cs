@@ -145,6 +145,9 @@ namespace AndroidX.Fragment.App
         public virtual void OnDestroy() { }
         public virtual void OnHiddenChanged(bool hidden) { }
 
+        /// <summary>A dialog makes its window before its view.</summary>
+        internal virtual void CreateWindow() { }
+
         /// <summary>Where the fragment's view goes: its container, or its own window for a dialog.</summary>
         internal virtual void AttachView(ViewGroup container)
         {
@@ -163,6 +166,7 @@ namespace AndroidX.Fragment.App
                 {
                     case Created:
                         OnCreate(null);
+                        CreateWindow();
                         View = OnCreateView(new LayoutInflater(Context), container, null);
                         AttachView(container);
                         if (View != null)
@@ -279,7 +283,7 @@ namespace AndroidX.Fragment.App
         {
             _hostState = state;
             foreach (var fragment in _fragments.ToArray())
-                fragment.MoveTo(state, fragment.View == null ? Container(fragment.ContainerId) : null);
+                fragment.MoveTo(state, fragment.View == null && state > fragment.State ? Container(fragment.ContainerId) : null);
         }
     }
 
@@ -360,9 +364,10 @@ namespace AndroidX.Fragment.App
 
         public void DismissAllowingStateLoss() => ParentFragmentManager?.BeginTransaction().Remove(this).CommitAllowingStateLoss();
 
+        internal override void CreateWindow() => Dialog = OnCreateDialog(null);
+
         internal override void AttachView(ViewGroup container)
         {
-            Dialog = OnCreateDialog(null);
             if (View != null)
                 Dialog.Window.SetContentView(View);
             Dialog.Show();
