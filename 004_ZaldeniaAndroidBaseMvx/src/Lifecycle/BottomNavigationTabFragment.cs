@@ -17,7 +17,6 @@ using MvvmCross.Platforms.Android.Views.Fragments;
 using MvvmCross.Presenters;
 using MvvmCross.Presenters.Attributes;
 using MvvmCross.ViewModels;
-using MvvmCross.WeakSubscription;
 
 namespace Zaldenia.Android.Base.Mvx.Lifecycle;
 
@@ -70,7 +69,7 @@ public abstract class BottomNavigationTabFragment<TViewModel> : BaseFragment<TVi
 
             if (parentTab is not null)
             {
-                fragmentHostView = parentTab.GetType();
+                fragmentHostView = MvvmCross.Mvx.IoCProvider.Resolve<MvvmCross.Views.IMvxViewsContainer>().GetViewType(parentTab.GetType());
             }
         }
 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 using Zaldenia.Android.Base.Mvx.Attributes;
+using Zaldenia.Android.Base.Mvx.Common;
 using Zaldenia.Android.Base.Mvx.Contracts;
 using Zaldenia.Android.Base.Mvx.Extensions;
-using Zaldenia.Core.Contracts;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.Presenters;
 using MvvmCross.ViewModels;
@@ -31,7 +31,12 @@ public class FlyoutViewPresenter<TLeftAttribute, TMainAttribute, TRightAttribute
         var main = request.ViewModelType.GetCustomAttribute<TMainAttribute>();
         var right = request.ViewModelType.GetCustomAttribute<TRightAttribute>();
 
-        var viewResId = 0;
+        var viewResId = attribute.FlyoutPosition switch
+        {
+            FlyoutPosition.Left => ResourceIdUtils.Id(Constants.FLYOUT_LEFT_VIEW),
+            FlyoutPosition.Right => ResourceIdUtils.Id(Constants.FLYOUT_RIGHT_VIEW),
+            _ => ResourceIdUtils.Id(Constants.FLYOUT_MAIN_VIEW)
+        };
         if (left != null)
         {
             viewResId = Extensions.ResourceIdUtils.Id("flyout_left_view");
@@ -48,7 +53,7 @@ public class FlyoutViewPresenter<TLeftAttribute, TMainAttribute, TRightAttribute
         }
 
         attribute.FragmentContentId = viewResId;
-        if (main != null)
+        if (viewResId == ResourceIdUtils.Id(Constants.FLYOUT_MAIN_VIEW))
         {
             if (CurrentActivity is IFlyoutActivity flyout)
             {

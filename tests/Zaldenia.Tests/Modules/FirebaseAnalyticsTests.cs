@@ -18,7 +18,7 @@ public class FirebaseAnalyticsTests
     public async Task Logged_events_and_screens_become_analytics_events_and_collection_can_be_switched_on()
     {
         await TestSetup.Start(typeof(ZaldeniaFirebaseAnalytics));
-        var analytics = FirebaseAnalytics.GetInstance(Android.App.Application.Context);
+        var analytics = FirebaseAnalytics.GetInstance(global::Android.App.Application.Context);
 
         LogController.Log(this, "Ride_Opened", new[] { new Parameter("ride_id", "ride-7"), new Parameter("distance", 42) }, LogType.Event);
         LogController.Log(this, "RideDetail", null, LogType.Screen);
