@@ -43,6 +43,7 @@ namespace Zaldenia.Core
         Task<bool> IModule.TryLoad(Assembly coreAssembly, IDependencyResolver dependencyResolver)
         {
             Configuration = Mvx.IoCProvider.Resolve<IZaldeniaApplication>().GetType().GetCustomAttribute<CoreConfigurationAttribute>();
+            ConnectionController.Instance.Init();
             return Task.FromResult(true);
         }
 

@@ -63,7 +63,7 @@ namespace Zaldenia.Core.Common
 
         public virtual async Task Reset(IEnumerable<T> range)
         {
-            this.Items.Clear();
+            await MainThread.InvokeOnMainThreadAsync(this.Clear);
             await this.AddRange(range);
         }
     }

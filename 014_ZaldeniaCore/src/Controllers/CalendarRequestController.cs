@@ -60,6 +60,7 @@ public class CalendarRequestController
             var existing = CalendarItems.FirstOrDefault(c => c.CalendarItemUniqueIndentifier == cRequest.CalendarItemUniqueIndentifier);
             type = ModificationType.Edit;
             cRequest.PlatformUniqueIdentifier = existing.PlatformUniqueIdentifier;
+            cRequest.Id = existing.Id;
             CalendarItems.Remove(existing);
         }
         CalendarItems.Add(cRequest);
@@ -105,7 +106,7 @@ public class CalendarRequestController
     {
         get
         {
-            return this._DeleteItemMethodInfo ?? (this._DeleteItemMethodInfo = typeof(ICache).GetTypeInfo().GetAllMethods().FirstOrDefault(i => i.Name == "DeleteItems").MakeGenericMethod(new []{ this.CalendarRequestType }));
+            return this._DeleteItemMethodInfo ?? (this._DeleteItemMethodInfo = typeof(ICache).GetTypeInfo().GetAllMethods().FirstOrDefault(i => i.Name == "DeleteItem").MakeGenericMethod(new []{ this.CalendarRequestType }));
         }
     }
 

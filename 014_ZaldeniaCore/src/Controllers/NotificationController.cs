@@ -75,7 +75,7 @@ namespace Zaldenia.Core.Controllers
 
         public void UnregisterLocalNotification(IRegisterNotification notification)
         {
-            var items = GetNotifications().Where(i => i.Id?.ToLower() == notification.Id?.ToLower());
+            var items = this.CastMethodInfo?.Invoke(null, new object[] { GetNotifications().Where(i => i.Id?.ToLower() == notification.Id?.ToLower()) });
             this.DeleteItemsMethodInfo?.Invoke(Modules.DataCache, new object[] { items });
             this.RaiseOnUnregisterLocalNotification(notification);
         }

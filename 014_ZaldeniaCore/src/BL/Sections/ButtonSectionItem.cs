@@ -1,8 +1,10 @@
 using Zaldenia.Core.Commands;
 using Zaldenia.Core.BL.Sections.Contracts;
+using Zaldenia.Core.Attributes;
 
 namespace Zaldenia.Core.BL.Sections
 {
+    [SectionItemConfiguration(SectionItemType.Button)]
     public class ButtonSectionItem : BaseSectionItem<ZaldeniaCommand>
     {
         ZaldeniaCommand _command;

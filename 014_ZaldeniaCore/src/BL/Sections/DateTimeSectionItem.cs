@@ -34,7 +34,7 @@ namespace Zaldenia.Core.BL.Sections
         {
             if (IsRequired)
                 return (Value != null);
-            return base.Validate();
+            return true;
         }
     }
 }

@@ -4,10 +4,10 @@ using Zaldenia.Core.Common;
 
 namespace Zaldenia.Core.BL.Sections
 {
-    [SectionItemConfiguration(SectionItemType.Input, SectionItemType.EmailInput, SectionItemType.MultilineInput)]
+    [SectionItemConfiguration(SectionItemType.Input, SectionItemType.EmailInput)]
     public class InputSectionItem : BaseSectionItem<string>
     {
-        public const string EmailKeyboardType = "KeyboardType:EmailAddress";
+        public const string EmailKeyboardType = "KeyboardType:Email";
         public const string SecureKeyboardType = "KeyboardType:Secure";
         public const string DecimalPadKeyboardType = "KeyboardType:DecimalPad";
         public const string NamePhoneKeyboardType = "KeyboardType:NamePhone";

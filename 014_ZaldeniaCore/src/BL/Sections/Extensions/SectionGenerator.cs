@@ -71,15 +71,15 @@ namespace Zaldenia.Core.BL.Sections.Extensions
         {
             sectionItem.Title = attribute.Title?.Translate() ?? GetTranslate(TranslateType.Title, data, prop) ?? prop.Name;
             sectionItem.ErrorText = attribute.ErrorText?.Translate() ?? GetTranslate(TranslateType.Error_Text, data, prop) ?? prop.Name;
-            sectionItem.AutoValidate = globalAttribute?.AutoValidate ?? attribute?.AutoValidate ?? false;
+            sectionItem.AutoValidate = attribute?.AutoValidate ?? globalAttribute?.AutoValidate ?? false;
             sectionItem.AutoValidateAfter =
-                globalAttribute?.AutoValidateAfter ?? attribute?.AutoValidateAfter ?? TimeSpan.Zero;
-            sectionItem.Inverted = globalAttribute?.Inverted ?? attribute?.Inverted ?? false;
+                attribute?.AutoValidateAfter ?? globalAttribute?.AutoValidateAfter ?? TimeSpan.Zero;
+            sectionItem.Inverted = attribute?.Inverted ?? globalAttribute?.Inverted ?? false;
             sectionItem.Id = (data as IListItem)?.Id;
-            sectionItem.IsRequired = globalAttribute?.IsRequired ?? attribute?.IsRequired ?? false;
-            sectionItem.IsEnabled = globalAttribute?.IsEnabled ?? attribute?.IsEnabled ?? false;
+            sectionItem.IsRequired = attribute?.IsRequired ?? globalAttribute?.IsRequired ?? false;
+            sectionItem.IsEnabled = attribute?.IsEnabled ?? globalAttribute?.IsEnabled ?? false;
             sectionItem.Placeholder = attribute.Placeholder?.Translate() ?? GetTranslate(TranslateType.Placeholder, data, prop) ?? prop.Name;
-            sectionItem.ValidateFunction = GetValidateFunction(data, prop);
+            sectionItem.ValidateFunction = GetValidateFunction(data, prop) ?? sectionItem.ValidateFunction;
             sectionItem.OnSave = GetSaveFunction(data, prop);
 
             GetCommand(sectionItem, data, prop);
@@ -172,7 +172,7 @@ namespace Zaldenia.Core.BL.Sections.Extensions
                     var info = sectionItem.GetType().GetProperty(extensionData.Key);
                     if (info == null)
                     {
-                        return;
+                        continue;
                     }
                     if (info.PropertyType.IsEnum)
                     {
@@ -212,7 +212,8 @@ namespace Zaldenia.Core.BL.Sections.Extensions
             {
                 try
                 {
-                    prop.SetValue(data, s.GetValue());
+                    var value = s.GetValue();
+                    prop.SetValue(data, prop.PropertyType.IsEnum && value is BaseListItem item ? Enum.ToObject(prop.PropertyType, int.Parse(item.Id)) : value);
                 }
                 catch (Exception ex)
                 {
@@ -231,13 +232,17 @@ namespace Zaldenia.Core.BL.Sections.Extensions
             var validationMethod = methods.FirstOrDefault(m =>
                 m.Name == prop.Name + "Validation" && m.GetParameters().Length == 2 &&
                 m.GetParameters().Any(i => i.ParameterType.IsSubclassOf(typeof(BaseSectionItem))));
+            if (validationMethod == null)
+            {
+                return null;
+            }
 
             return si =>
             {
                 var result = true;
                 if (validationMethod != null)
                 {
-                    result = (bool)validationMethod.Invoke(data, new object[] { });
+                    result = (bool)validationMethod.Invoke(data, validationMethod.GetParameters().Select(i => i.ParameterType.IsSubclassOf(typeof(BaseSectionItem)) ? si : si.GetValue()).ToArray());
                 }
 
                 return result;
