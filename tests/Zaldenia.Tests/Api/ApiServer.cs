@@ -18,10 +18,13 @@ public sealed class ApiServer : IAsyncDisposable
 
     public string Url { get; private set; }
 
-    public static async Task<ApiServer> Start(Action<WebApplication> map, Action<ListenOptions> listen = null)
+    public IServiceProvider Services => _app.Services;
+
+    public static async Task<ApiServer> Start(Action<WebApplication> map, Action<ListenOptions> listen = null, Action<IServiceCollection> services = null)
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
+        services?.Invoke(builder.Services);
         builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, 0, o => listen?.Invoke(o)));
         var server = new ApiServer { _app = builder.Build() };
         map(server._app);

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Sentry;
+using Zaldenia.Tests.Api;
 using Zaldenia.Core;
 using Zaldenia.Core.Common;
 using Zaldenia.Core.Sentry;
@@ -27,12 +28,12 @@ public class SentryTests
     public async Task Errors_and_events_from_the_configured_level_reach_the_sentry_server_and_lower_ones_are_dropped()
     {
         var envelopes = new ConcurrentQueue<string>();
-        await using var server = await LocalServer.Start(s => s.AddRequestDecompression(), app =>
+        await using var server = await ApiServer.Start(app =>
         {
             app.UseRequestDecompression();
             app.MapPost("/api/1/envelope/", async (HttpRequest request) => envelopes.Enqueue(await new StreamReader(request.Body).ReadToEndAsync()));
-        });
-        TestSentryConfigurationAttribute.DsnSetting = server.Urls.First().Replace("http://", "http://key@") + "/1";
+        }, services: s => s.AddRequestDecompression());
+        TestSentryConfigurationAttribute.DsnSetting = server.Url.Replace("http://", "http://key@") + "1";
 
         await TestSetup.Start(typeof(ZaldeniaSentry));
         var sentry = Modules.GetModule<ZaldeniaSentry>();

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.DependencyInjection;
 using MvvmCross;
 using Newtonsoft.Json;
+using Zaldenia.Tests.Api;
 using Zaldenia.Core.BL.Contracts;
 using Zaldenia.Core.Services;
 using Zaldenia.Core.SignalR;
@@ -123,15 +124,15 @@ public class RideHub : Hub
 
 public sealed class SignalRFixture : IAsyncLifetime
 {
-    public WebApplication Server { get; private set; }
+    public ApiServer Server { get; private set; }
     public IHubContext<RideHub> Hub => Server.Services.GetRequiredService<IHubContext<RideHub>>();
     public TestAppService App { get; private set; }
     public RideUpdatesService Rides { get; private set; }
 
     public async Task InitializeAsync()
     {
-        Server = await LocalServer.Start(s => s.AddSignalR().AddNewtonsoftJsonProtocol(), app => app.MapHub<RideHub>("/rides"));
-        TestSignalRConfigurationAttribute.HubUrlSetting = Server.Urls.First() + "/rides";
+        Server = await ApiServer.Start(app => app.MapHub<RideHub>("/rides"), services: s => s.AddSignalR().AddNewtonsoftJsonProtocol());
+        TestSignalRConfigurationAttribute.HubUrlSetting = Server.Url + "rides";
         await TestSetup.Start(typeof(ZaldeniaSignalR));
         App = (TestAppService)Mvx.IoCProvider.Resolve<IAppControllerService>();
         Rides = (RideUpdatesService)Mvx.IoCProvider.Resolve<ISignalRService>();
