@@ -54,12 +54,13 @@ namespace Zaldenia.Android.Lists.Mvx;
             TemplateSelector = selector;
         }
 
-        public void AddSelector(Type viewType, Type dataType)
+        public BaseRecyclerView<TRecyclerAdapter> AddSelector(Type viewType, Type dataType)
         {
             if (TemplateSelector == null)
                 TemplateSelector = new BaseTemplateSelector();
 
             TemplateSelector.AddTemplate(viewType, dataType);
+            return this;
         }
         
         public void OverrideSelector(Type viewType, Type dataType)

@@ -25,6 +25,9 @@ namespace Android.Provider
     public static class Settings
     {
         public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
+        public const string ActionAppNotificationSettings = "android.settings.APP_NOTIFICATION_SETTINGS";
+        public const string ExtraAppPackage = "android.provider.extra.APP_PACKAGE";
+        public const string ExtraChannelId = "android.provider.extra.CHANNEL_ID";
 
         public static class System
         {

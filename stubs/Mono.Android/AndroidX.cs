@@ -536,9 +536,20 @@ namespace AndroidX.ViewPager.Widget
 
         public int CurrentItem { get => _currentItem; set { _currentItem = value; Populate(); } }
 
-        public virtual bool OnTouchEvent(MotionEvent e) => false;
+        private float _downX;
+
+        /// <summary>A swipe of more than 25dp turns to the next page against its direction, within the adapter's pages.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.ActionMasked == MotionEventActions.Down)
+                _downX = e.RawX;
+            else if (e.ActionMasked == MotionEventActions.Up && _adapter != null && Math.Abs(e.RawX - _downX) > 25 * Context.Resources.DisplayMetrics.Density)
+                CurrentItem = Math.Clamp(CurrentItem + (e.RawX < _downX ? 1 : -1), 0, _adapter.Count - 1);
+            return true;
+        }
+
         public virtual bool OnInterceptTouchEvent(MotionEvent e) => false;
-        protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
+        protected override void OnLayout(bool changed, int l, int t, int r, int b) => LayoutChildren();
 
         private void Populate()
         {

@@ -1,6 +1,8 @@
 // Stand-in for the Android system itself: starts the app's process and activities and drives their lifecycle in Android's
 // order, keeps the task's back stack, shows permission dialogs, keyboard and system bars, and records what the app asks of
-// the system (intents for other apps, toasts, dialogs, reviews). Tests and the host program play the user through it.
+// the system (intents for other apps, toasts, dialogs, reviews). It keeps the app's preferences, posted notifications and push
+// token, lays out and draws the windows, and delivers push messages. Tests and the host program play the user through it.
+using System.Reflection;
 using System.Text;
 using Android.Content;
 using Android.Content.PM;
@@ -8,6 +10,7 @@ using Android.OS;
 using Android.Views;
 using AndroidX.Core.Graphics;
 using AndroidX.Core.View;
+using Firebase.Messaging;
 
 namespace Android.App
 {
@@ -30,6 +33,11 @@ namespace Android.App
         public List<Dialog> Dialogs { get; } = [];
         public List<Activity> Reviews { get; } = [];
         public bool HasPlayStore { get; set; } = true;
+        public bool HasPlayServices { get; set; } = true;
+        /// <summary>The app's Firebase registration token on this device.</summary>
+        public string PushToken { get; private set; } = Guid.NewGuid().ToString("N");
+        public NotificationManager NotificationManager { get; } = new();
+        private readonly Dictionary<string, ISharedPreferences> _preferences = new();
         public HashSet<string> GrantedPermissions { get; } = [];
         public HashSet<string> DeniedPermissions { get; } = [];
         /// <summary>The system's permission dialog, while it is open.</summary>
@@ -275,6 +283,7 @@ namespace Android.App
         {
             Context.InputMethodService => InputMethodManager,
             Context.PrintService => PrintManager,
+            Context.NotificationService => NotificationManager,
             _ => null,
         };
 
@@ -290,6 +299,65 @@ namespace Android.App
         /// <summary>The user taps the visible view that shows the text.</summary>
         public bool Tap(string text) =>
             Find(v => v is Android.Widget.TextView t && t.Text == text && v.Visibility == ViewStates.Visible)?.PerformClick() ?? false;
+
+        /// <summary>A swipe over the view by the distance (a finger down, moved, lifted).</summary>
+        public void Swipe(View view, float dx, float dy = 0)
+        {
+            var (x, y) = (view.Width / 2f, view.Height / 2f);
+            view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Down, x, y));
+            view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Move, x + dx, y + dy));
+            view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Up, x + dx, y + dy));
+        }
+
+        /// <summary>A frame drawn on a screen-sized canvas: the current activity's window, then the open dialogs.</summary>
+        public Android.Graphics.Canvas Draw()
+        {
+            var screen = Application.Resources.DisplayMetrics;
+            var canvas = new Android.Graphics.Canvas(screen.WidthPixels, screen.HeightPixels);
+            foreach (var window in Windows())
+                window.Draw(canvas);
+            return canvas;
+        }
+
+        internal ISharedPreferences Preferences(string name)
+        {
+            lock (_preferences)
+                return _preferences.TryGetValue(name, out var preferences) ? preferences : _preferences[name] = new SharedPreferences();
+        }
+
+        /// <summary>The notifications in the shade.</summary>
+        public IReadOnlyList<Notification> Notifications => NotificationManager.Posted;
+
+        /// <summary>The user taps a notification in the shade: its intent is sent; an auto-cancel notification goes away.</summary>
+        public void Tap(Notification notification)
+        {
+            if (notification.AutoCancel)
+                NotificationManager.Cancel(notification.Id);
+            notification.ContentIntent?.Send();
+        }
+
+        /// <summary>A push message comes in: the app's messaging service gets it.</summary>
+        public void DeliverMessage(RemoteMessage message) => MessagingService().OnMessageReceived(message);
+
+        /// <summary>Firebase gives the app a new token: the app's messaging service hears of it.</summary>
+        public void NewPushToken(string token)
+        {
+            PushToken = token;
+            MessagingService().OnNewToken(token);
+        }
+
+        /// <summary>Creates the app's service that filters Firebase's messaging event (its manifest entry, from the app or its libraries).</summary>
+        private FirebaseMessagingService MessagingService()
+        {
+            const string action = "com.google.firebase.MESSAGING_EVENT";
+            var app = Application.GetType().Assembly;
+            var type = app.GetReferencedAssemblies().Select(Assembly.Load).Prepend(app)
+                .Where(a => a == app || a.GetReferencedAssemblies().Any(r => r.Name == typeof(Service).Assembly.GetName().Name))
+                .SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => !t.IsAbstract && t.IsDefined(typeof(ServiceAttribute), false) && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(action)))
+                ?? throw new InvalidOperationException("The app has no service for " + action);
+            return (FirebaseMessagingService)Activator.CreateInstance(type);
+        }
 
         /// <summary>What the screen shows: the current activity's view tree, then the open dialogs, one view a line.</summary>
         public string Screen()

@@ -22,10 +22,17 @@ namespace Java.Lang
     public class RuntimeException(string message = null) : Exception(message);
     public class IllegalStateException(string message = null) : RuntimeException(message);
     public class IllegalArgumentException(string message = null) : RuntimeException(message);
+
+    public sealed class String(string value) : Object
+    {
+        public override string ToString() => value;
+    }
 }
 
 namespace Java.IO
 {
+    public class IOException(string message = null) : Java.Lang.Exception(message);
+
     /// <summary>A file on this machine's disk.</summary>
     public class File : Java.Lang.Object
     {

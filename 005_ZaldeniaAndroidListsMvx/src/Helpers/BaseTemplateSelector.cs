@@ -18,7 +18,7 @@ namespace Zaldenia.Android.Lists.Mvx.Helpers;
         {
             var key = new ItemTemplate(viewHolder, dataType);
             if (!_mapping.ContainsKey(key))
-                _mapping.Add(key, _mapping.Count + 1);
+                _mapping.Add(key, _mapping.Values.DefaultIfEmpty().Max() + 1);
         }
         
         public void OverrideTemplate(Type viewHolder, Type dataType)
@@ -109,7 +109,7 @@ namespace Zaldenia.Android.Lists.Mvx.Helpers;
         public int ItemTemplateId { get; set; }
     }
 
-    public class ItemTemplate
+    public record ItemTemplate
     {
         public Type DataType;
         public Type ViewHolder;

@@ -19,6 +19,7 @@ namespace Zaldenia.Android.Lists.Mvx.ItemDecoration;
         {
             _parent = parent;
             _headerTypes = [headerType];
+            Initialize();
         }
 
         public StickyHeaderItemDecoration(BaseRecyclerView parent, List<Type> headerTypes)
@@ -118,7 +119,7 @@ namespace Zaldenia.Android.Lists.Mvx.ItemDecoration;
             
             var holderForPosition = CurrentHeader?.Count == 2 && CurrentHeader?[0]?.Position == headerPosition && CurrentHeader?[1]?.View?.ItemViewType == viewType ? CurrentHeader?[1].View : null;
             
-            holderForPosition ??= parent.GetAdapter()?.OnCreateViewHolder(parent, viewType.Value);
+            holderForPosition ??= parent.GetAdapter()?.CreateViewHolder(parent, viewType.Value);
             if (holderForPosition != null)
             {
                 parent.GetAdapter()?.OnBindViewHolder(holderForPosition, headerPosition);
@@ -126,8 +127,7 @@ namespace Zaldenia.Android.Lists.Mvx.ItemDecoration;
                 FixLayoutSize(parent, holderForPosition.ItemView); //need to fix poor layout
                 
                 //save view and position of current header
-                foreach (var item in CurrentHeader!.Where(item => item.Position == headerPosition))
-                    item.View = holderForPosition;
+                CurrentHeader = [new Pair { Position = headerPosition }, new Pair { View = holderForPosition }];
             }
             
             return holderForPosition?.ItemView;

@@ -34,6 +34,14 @@ namespace MvvmCross.Binding
     public enum MvxBindingMode { Default, TwoWay, OneWay, OneTime, OneWayToSource }
 }
 
+namespace MvvmCross.Binding.Extensions
+{
+    public static class MvxEnumerableExtensions
+    {
+        public static int Count(this System.Collections.IEnumerable source) => Enumerable.Count(source.Cast<object>());
+    }
+}
+
 namespace MvvmCross.Binding.Attributes
 {
     /// <summary>Marks a property that a binding clears when the bound view goes away.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for MvvmCross.Platforms.Android (setup, application, activity, fragment and dialog-fragment views, views container,
-// view pager adapter): written from this project's callers. Views load their view model from the request the presenter put in
+// view pager adapter, Android binding context): written from this project's callers. Views load their view model from the request the presenter put in
 // their intent or arguments (or from their own view-model type when the system started them), bind it and tell it their lifecycle.
 using System.Reflection;
 using Android.App;
@@ -169,9 +169,26 @@ namespace MvvmCross.Platforms.Android.Core
     }
 }
 
+namespace MvvmCross.Platforms.Android.Binding.BindingContext
+{
+    /// <summary>What makes views for an Android binding context (an activity).</summary>
+    public interface IMvxLayoutInflaterHolder { }
+
+    public interface IMvxAndroidBindingContext : IMvxBindingContext
+    {
+        IMvxLayoutInflaterHolder LayoutInflaterHolder { get; }
+    }
+
+    public class MvxAndroidBindingContext(Context droidContext, IMvxLayoutInflaterHolder layoutInflaterHolder, object source = null) : MvxBindingContext(source), IMvxAndroidBindingContext
+    {
+        public IMvxLayoutInflaterHolder LayoutInflaterHolder { get; } = layoutInflaterHolder;
+    }
+}
+
 namespace MvvmCross.Platforms.Android.Views
 {
     using MvvmCross.Platforms.Android;
+    using MvvmCross.Platforms.Android.Binding.BindingContext;
     using MvvmCross.Platforms.Android.Core;
 
     public interface IMvxAndroidViewsContainer : IMvxViewsContainer { }
@@ -222,12 +239,14 @@ namespace MvvmCross.Platforms.Android.Views
     }
 
     /// <summary>An activity that shows a view model: it loads it on creation, binds it and tells it of its lifecycle.</summary>
-    public class MvxActivity : AndroidX.AppCompat.App.AppCompatActivity, IMvxView, IMvxBindingContextOwner
+    public class MvxActivity : AndroidX.AppCompat.App.AppCompatActivity, IMvxView, IMvxBindingContextOwner, IMvxLayoutInflaterHolder
     {
         private const string SavedViewModelKey = "__mvxSavedViewModel";
         private IMvxViewModel _viewModel;
 
-        public IMvxBindingContext BindingContext { get; set; } = new MvxBindingContext();
+        public MvxActivity() => BindingContext = new MvxAndroidBindingContext(this, this);
+
+        public IMvxBindingContext BindingContext { get; set; }
 
         public IMvxViewModel ViewModel
         {
