@@ -11,6 +11,7 @@ namespace Zaldenia.Android.Modules.Notifications
     {
         public Task<bool> TryLoad(Assembly coreAssembly, IDependencyResolver dependencyResolver)
         {
+            dependencyResolver.RegisterSingleton<IPlatformNotificationController>(new NotificationManager());
             return Task.FromResult(true);
         }
 
