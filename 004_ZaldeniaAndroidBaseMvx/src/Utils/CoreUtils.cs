@@ -164,6 +164,7 @@ namespace Zaldenia.Android.Base.Mvx.Utils
                 case InteractionType.OpenApp:
                 case InteractionType.GetAvailableBioMetrics:
                 case InteractionType.AuthenticateWithBiometrics:
+                case InteractionType.CancelBiometrics:
                 case InteractionType.Video:
                 case InteractionType.Calendar:
                 case InteractionType.Snackbar:

@@ -145,6 +145,9 @@ public class ActivityTests
         Assert.Equal(BiometricType.Face, await Interactions.GetAvailableBiometrics(this));
         Assert.True(await Interactions.AuthenticateWithBiometric(this, BiometricType.Face, info: "Log in"));
         Assert.Equal("Log in", Modules.GetModule<TestBiometrics>().LastInfo.Reason);
+
+        Modules.GetModule<TestBiometrics>().Silent = true;
+        Assert.False(await Interactions.AuthenticateWithBiometric(this, BiometricType.Face, 300));
     }
 
     /// <summary>A JPEG holding only an EXIF block with the date it was taken.</summary>

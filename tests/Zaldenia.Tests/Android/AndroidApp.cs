@@ -56,13 +56,15 @@ public class FlyoutAndroidApplication(IntPtr javaReference, JniHandleOwnership t
 public class TestBiometrics : IBiometrics
 {
     public IFingerprintAuthenticationInfo LastInfo { get; private set; }
+    /// <summary>The user neither looks nor touches: no answer comes.</summary>
+    public bool Silent { get; set; }
     public Task<bool> TryLoad(Assembly coreAssembly, Zaldenia.Core.Controllers.Contracts.IDependencyResolver dependencyResolver) => Task.FromResult(true);
     public Task<bool> TryUnload() => Task.FromResult(true);
     public Task<BiometricType> Biometrics() => Task.FromResult(BiometricType.Face);
     public Task<bool> AuthenticateWithFingerprint(IFingerprintAuthenticationInfo info, int timeout)
     {
         LastInfo = info;
-        return Task.FromResult(true);
+        return Silent ? new TaskCompletionSource<bool>().Task : Task.FromResult(true);
     }
 }
 
