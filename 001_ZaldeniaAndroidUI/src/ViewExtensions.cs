@@ -161,6 +161,17 @@ namespace Zaldenia.Android.UI
             }
         }
 
+        /// <summary>The text size in sp.</summary>
+        public static void SetSize(this TextView view, float size)
+        {
+            view.SetTextSize(ComplexUnitType.Sp, size);
+        }
+
+        public static void SetFont(this TextView view, global::Android.Graphics.Typeface typeface)
+        {
+            view.SetTypeface(typeface);
+        }
+
 
     }
 }

@@ -56,8 +56,18 @@ namespace Android.App
                 : Activator.CreateInstance(type));
             device.Application = app;
             Application.Context = app;
+            Install(app);
             app.OnCreate();
             return device;
+        }
+
+        /// <summary>Installs the app's packaged drawables (Resources/drawable beside it) into its resources, by name.</summary>
+        private static void Install(Application app)
+        {
+            var drawables = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "drawable");
+            if (Directory.Exists(drawables))
+                foreach (var name in Directory.EnumerateFiles(drawables).Select(System.IO.Path.GetFileNameWithoutExtension))
+                    app.Resources.Add("drawable", name, new Android.Graphics.Drawables.Drawable { Name = name });
         }
 
         public Activity Current
@@ -296,15 +306,17 @@ namespace Android.App
         /// <summary>Finds a shown view (on the current activity or an open dialog), e.g. by its text.</summary>
         public View Find(Func<View, bool> match) => Windows().Reverse().Select(w => w.Find(match)).FirstOrDefault(v => v != null);
 
-        /// <summary>The user taps the visible view that shows the text.</summary>
+        /// <summary>The user taps the visible view that shows the text (or the image of that name).</summary>
         public bool Tap(string text) =>
-            Find(v => v is Android.Widget.TextView t && t.Text == text && v.Visibility == ViewStates.Visible)?.PerformClick() ?? false;
+            Find(v => (v is Android.Widget.TextView t && t.Text == text || v is Android.Widget.ImageView i && i.Drawable?.ToString() == text) && v.Visibility == ViewStates.Visible)?.PerformClick() ?? false;
 
         /// <summary>A swipe over the view by the distance (a finger down, moved, lifted).</summary>
         public void Swipe(View view, float dx, float dy = 0)
         {
             var (x, y) = (view.Width / 2f, view.Height / 2f);
-            view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Down, x, y));
+            // a touch that the view under the finger does not take goes to its parents, as on Android
+            while (!view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Down, x, y)) && view.Parent is View parent)
+                view = parent;
             view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Move, x + dx, y + dy));
             view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Up, x + dx, y + dy));
         }

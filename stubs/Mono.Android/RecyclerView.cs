@@ -73,12 +73,18 @@ namespace AndroidX.RecyclerView.Widget
 
         public class State : Java.Lang.Object;
 
+        public abstract class OnScrollListener : Java.Lang.Object
+        {
+            public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy) { }
+        }
+
         private class DataObserver(RecyclerView list) : AdapterDataObserver
         {
             public override void OnChanged() => list.DataChanged();
         }
 
         private readonly List<ItemDecoration> _decorations = [];
+        private readonly List<OnScrollListener> _scrollListeners = [];
         private readonly List<ViewHolder> _attached = [], _pool = [];
         private readonly List<int> _sizes = [];
         private readonly DataObserver _observer;
@@ -120,6 +126,11 @@ namespace AndroidX.RecyclerView.Widget
         }
 
         public void AddItemDecoration(ItemDecoration decor) => _decorations.Add(decor);
+        public void AddOnScrollListener(OnScrollListener listener) => _scrollListeners.Add(listener);
+
+        /// <summary>How far the items reach (all of them, one after the other), and how far they are scrolled.</summary>
+        public int ComputeVerticalScrollRange() => Vertical ? Enumerable.Range(0, _adapter?.ItemCount ?? 0).Sum(SizeOf) : 0;
+        public int ComputeVerticalScrollOffset() => Vertical ? _scroll : 0;
 
         public View FindChildViewUnder(float x, float y) =>
             Children.LastOrDefault(c => x >= c.Left && x <= c.Right && y >= c.Top && y <= c.Bottom);
@@ -144,6 +155,8 @@ namespace AndroidX.RecyclerView.Widget
             _scroll += delta;
             Refresh();
             OnScrollChanged(0, 0, Vertical ? 0 : -delta, Vertical ? -delta : 0);
+            foreach (var listener in _scrollListeners.ToArray())
+                listener.OnScrolled(this, Vertical ? 0 : delta, Vertical ? delta : 0);
         }
 
         /// <summary>A drag scrolls the list where it may scroll; when the finger lifts, a snap helper brings the nearest page into place.</summary>

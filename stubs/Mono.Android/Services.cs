@@ -314,6 +314,10 @@ namespace Android.Webkit
         }
 
         public Android.Print.PrintDocumentAdapter CreatePrintDocumentAdapter(string documentName) => new(documentName);
+
+        /// <summary>The page as its reader sees it: the text of its body.</summary>
+        public override string Describe() => base.Describe() + (Html != null ? " \"" + System.Text.RegularExpressions.Regex.Replace(
+            System.Text.RegularExpressions.Regex.Replace(Html, "<(head|style|script)[^>]*>.*?</\\1>|<[^>]+>", " ", System.Text.RegularExpressions.RegexOptions.Singleline), "\\s+", " ").Trim() + "\"" : "");
     }
 }
 

@@ -25,6 +25,12 @@ namespace MvvmCross.ViewModels
         void Prepare(TParameter parameter);
     }
 
+    /// <summary>A view model that hands a result back: whoever opens it sets the completion source, and it completes it with the result.</summary>
+    public interface IMvxViewModelResult<TResult> : IMvxViewModel
+    {
+        TaskCompletionSource<object> CloseCompletionSource { get; set; }
+    }
+
     public abstract class MvxNotifyPropertyChanged : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;

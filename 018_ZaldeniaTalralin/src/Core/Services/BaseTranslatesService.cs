@@ -1,6 +1,4 @@
 using Zaldenia.Core;
-using Zaldenia.Core.Data;
-using Zaldenia.Core.Repository;
 using Zaldenia.Core.Services.Contracts;
 using Zaldenia.Talralin.Core.DAL;
 using Zaldenia.Talralin.Core.Services;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Zaldenia.Core;
-using Zaldenia.Core.Data;
-using Zaldenia.Core.DiResolver;
 using MvvmCross;
 using Zaldenia.Core.Services;
 using Zaldenia.Talralin.Core.DAL;

@@ -311,7 +311,7 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
     {
         public static void EnsureBindingContextIsSet(this IMvxFragmentView fragment)
         {
-            fragment.BindingContext ??= new MvxBindingContext();
+            fragment.BindingContext ??= new Binding.BindingContext.MvxAndroidBindingContext(null, null);
             if (fragment.BindingContext.DataContext != fragment.ViewModel)
                 fragment.BindingContext.DataContext = fragment.ViewModel;
         }
@@ -327,7 +327,7 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
     {
         private IMvxViewModel _viewModel;
 
-        public IMvxBindingContext BindingContext { get; set; } = new MvxBindingContext();
+        public IMvxBindingContext BindingContext { get; set; } = new Binding.BindingContext.MvxAndroidBindingContext(null, null);
         public IMvxViewModel ViewModel { get => _viewModel; set { _viewModel = value; BindingContext.DataContext = value; } }
 
         public override void OnCreate(Bundle savedInstanceState)
@@ -356,7 +356,7 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
         public MvxDialogFragment() { }
         public MvxDialogFragment(nint javaReference, global::Android.Runtime.JniHandleOwnership transfer) { }
 
-        public IMvxBindingContext BindingContext { get; set; } = new MvxBindingContext();
+        public IMvxBindingContext BindingContext { get; set; } = new Binding.BindingContext.MvxAndroidBindingContext(null, null);
         public IMvxViewModel ViewModel { get => _viewModel; set { _viewModel = value; BindingContext.DataContext = value; } }
 
         public override void OnCreate(Bundle savedInstanceState)

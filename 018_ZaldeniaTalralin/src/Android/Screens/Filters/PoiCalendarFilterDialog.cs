@@ -18,7 +18,11 @@ using PickerTheme = Zaldenia.Talralin.Android.UI.Views.DatePicker.PickerTheme;
 namespace Zaldenia.Talralin.Android.Screens.Filters
 {
 	[MvxDialogFragmentPresentation]
-    public class PoiCalendarFilterDialog : BaseDialog<PoiCalendarFilterViewModel>
+    public class PoiCalendarFilterDialog : CalendarFilterDialog<PoiCalendarFilterViewModel>
+    {
+    }
+
+    public class CalendarFilterDialog<TViewModel> : BaseDialog<TViewModel> where TViewModel : CalendarFilterViewModel
     {
         TextView _title;
         ImageView _close;

@@ -5,7 +5,6 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Zaldenia.Talralin.Android.Common.Listeners;
 using Zaldenia.Talralin.Android.Screens.Base;
-using Zaldenia.Talralin.Android.UI.Elements;
 using Zaldenia.Talralin.Android.UI.Sections;
 using Zaldenia.Talralin.Android.UI.ViewHolders;
 using Zaldenia.Talralin.Core.BinderSetters;
@@ -16,12 +15,11 @@ using Zaldenia.Talralin.Server.Shared.BL;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using Zaldenia.Android.UI;
 using Zaldenia.Android.Utils;
-using Zaldenia.Android.Widget.UI.Views.Blurrers;
+using Zaldenia.Android.Base.Mvx.Extensions;
 using Zaldenia.Core.Common;
 using Zaldenia.Core.UI;
 using Zaldenia.Talralin.Android.UI.Views;
 using MvvmCross.Binding.BindingContext;
-using AndroidAlertDialog = Android.App.AlertDialog;
 
 namespace Zaldenia.Talralin.Android.Screens.GpxFiles
 {
