@@ -277,7 +277,7 @@ public class ParticipateService : BaseService, ISignalRService
 				{
 					RideId = Guid.Parse(ride.Id),
 					Status = status,
-					ParticipantCount = status == ParticipateStatus.Yes ? ride.ParticipantsCount + 1 : ride.ParticipantsCount - 1,
+					ParticipantCount = ride.ParticipantsCount + (status == ParticipateStatus.Yes ? 1 : 0) - (ride.ParticipateStatus == ParticipateStatus.Yes ? 1 : 0),
 					TimeStampUtc = DateTime.UtcNow,
 					TimeStamp = DateTime.Now,
 					Member = member
