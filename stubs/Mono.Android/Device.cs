@@ -17,7 +17,7 @@ namespace Android.App
     public class StandInDevice : IDevice
     {
         private readonly object _gate = new();
-        private readonly List<Activity> _task = [];
+        private readonly List<Activity> _task = [], _created = [];
         private readonly Dictionary<Activity, int> _states = new();
         private const int Created = 1, Started = 2, Resumed = 3;
         private int _statusBars = 24, _navigationBars = 48, _keyboard;
@@ -80,11 +80,12 @@ namespace Android.App
             get { lock (_gate) return _task.ToArray(); }
         }
 
-        /// <summary>Taps the app's icon: starts the launcher activity.</summary>
+        /// <summary>Taps the app's icon: starts the launcher activity (returned even when it has already moved on and finished).</summary>
         public T Launch<T>() where T : Activity
         {
-            StartActivity(Application, new Intent(Application, typeof(T)) { Action = Intent.ActionMain }.AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask));
-            return (T)_task.LastOrDefault(a => a is T);
+            var intent = new Intent(Application, typeof(T)) { Action = Intent.ActionMain }.AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask);
+            StartActivity(Application, intent);
+            return (T)_created.LastOrDefault(a => a.Intent == intent);
         }
 
         public void StartActivity(Context context, Intent intent)
@@ -193,6 +194,7 @@ namespace Android.App
             activity.Application = Application;
             activity.Intent = intent;
             _task.Add(activity);
+            _created.Add(activity);
             return activity;
         }
 

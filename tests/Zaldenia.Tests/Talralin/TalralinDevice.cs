@@ -1,11 +1,11 @@
 using System.Reflection;
 using Android.App;
+using Microsoft.Maui.Networking;
 using MvvmCross;
 using Zaldenia.Core;
 using Zaldenia.Core.Controllers;
 using Zaldenia.Core.Firebase.Analytics;
 using Zaldenia.Core.Services;
-using Zaldenia.Core.SignalR;
 using Zaldenia.Talralin.Android;
 using Zaldenia.Talralin.Core;
 using Zaldenia.Talralin.Core.Services;
@@ -30,7 +30,7 @@ public sealed class TalralinDevice : IAsyncDisposable
     public static async Task<TalralinDevice> Start(string deviceLanguage = "en")
     {
         var app = new TalralinDevice();
-        NewProcess();
+        await NewProcess();
         TranslationControllerWrapper.Instance = TranslationController<Zaldenia.Talralin.Core.DAL.Translation>.Instance;
         Java.Util.Locale.Default = new Java.Util.Locale(deviceLanguage);
         app.Server = await TalralinServer.Server.Start("http://127.0.0.1:0/");
@@ -43,16 +43,17 @@ public sealed class TalralinDevice : IAsyncDisposable
 
     public async ValueTask DisposeAsync()
     {
-        await (ZaldeniaSignalR.Service?.Disconnect() ?? Task.CompletedTask);
+        await NewProcess();
         await Server.DisposeAsync();
-        NewProcess();
         TranslationControllerWrapper.Instance = _translations;
         Java.Util.Locale.Default = _locale;
     }
 
-    /// <summary>The module registry and the log are static, shared by the tests' apps: a new process starts without them.</summary>
-    private static void NewProcess()
+    /// <summary>The module registry, the core configuration, the log, the app's controller and the network events are static, shared by the tests' apps: the process ends (its modules unload) and a new one starts without them.</summary>
+    private static async Task NewProcess()
     {
+        foreach (var module in Modules.GetModules<IModule>())
+            await module.TryUnload();
         foreach (var name in new[] { "LoadedModules", "Assemblies" })
         {
             var list = (System.Collections.IList)typeof(Modules).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
@@ -60,8 +61,11 @@ public sealed class TalralinDevice : IAsyncDisposable
                 list.Clear();
         }
         typeof(Modules).GetProperty(nameof(Modules.CoreAssembly))!.SetValue(null, null);
-        typeof(LogController).GetField(nameof(LogController.OnLog), BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
+        typeof(ZaldeniaCore).GetProperty(nameof(ZaldeniaCore.Configuration))!.SetValue(null, null);
+        foreach (var (type, name) in new[] { (typeof(LogController), nameof(LogController.OnLog)), (typeof(Connectivity), nameof(Connectivity.ConnectivityChanged)) })
+            type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
         Modules.LogService = null;
+        AppBaseController.Instance = null;
         ZaldeniaFirebaseAnalytics.FirebaseAnalyticsService = null;
     }
 }

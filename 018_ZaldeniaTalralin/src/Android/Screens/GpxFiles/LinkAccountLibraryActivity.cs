@@ -91,7 +91,7 @@ namespace Zaldenia.Talralin.Android.Screens.GpxFiles
             
             if (position > maxScrollY)
             {
-                if (_isLoadingMore)
+                if (_isLoadingMore && pagedObservableCollection?.IsLoading == true)
                     return;
                 
                 _isLoadingMore = true;
