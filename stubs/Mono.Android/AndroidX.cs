@@ -353,8 +353,20 @@ namespace AndroidX.Fragment.App
 
     public class DialogFragment : Fragment
     {
+        private bool _cancelable = true;
+
         public Dialog Dialog { get; private set; }
-        public bool Cancelable { get; set; } = true;
+
+        public bool Cancelable
+        {
+            get => _cancelable;
+            set
+            {
+                _cancelable = value;
+                if (Dialog != null)
+                    Dialog.Cancelable = value;
+            }
+        }
 
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new(Context);
 
@@ -364,7 +376,12 @@ namespace AndroidX.Fragment.App
 
         public void DismissAllowingStateLoss() => ParentFragmentManager?.BeginTransaction().Remove(this).CommitAllowingStateLoss();
 
-        internal override void CreateWindow() => Dialog = OnCreateDialog(null);
+        internal override void CreateWindow()
+        {
+            Dialog = OnCreateDialog(null);
+            Dialog.Cancelable = Cancelable;
+            Dialog.Cancel = Dismiss;
+        }
 
         internal override void AttachView(ViewGroup container)
         {

@@ -151,6 +151,15 @@ namespace Android.App
 
         public Window Window { get; }
         public bool IsShowing { get; private set; }
+        public bool Cancelable { get; set; } = true;
+        internal Action Cancel;
+
+        /// <summary>The back key while the dialog shows: a cancelable dialog goes away, another stays.</summary>
+        public void OnBackPressed()
+        {
+            if (Cancelable)
+                (Cancel ?? Dismiss)();
+        }
 
         public void Show()
         {

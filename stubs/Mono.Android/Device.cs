@@ -127,11 +127,16 @@ namespace Android.App
             }
         }
 
-        /// <summary>The back key: the current activity handles it (by default it finishes).</summary>
+        /// <summary>The back key: the open dialog on top handles it, else the current activity (by default it finishes).</summary>
         public void Back()
         {
             lock (_gate)
-                Current?.OnBackPressed();
+            {
+                if (Dialogs.LastOrDefault() is { } dialog)
+                    dialog.OnBackPressed();
+                else
+                    Current?.OnBackPressed();
+            }
         }
 
         /// <summary>A configuration change (rotation): the current activity saves its state and is made anew.</summary>
