@@ -26,6 +26,21 @@ public abstract class BaseDialog<TViewModel> : BaseDialogFragment<TViewModel> wh
 
     protected abstract void CreateUI();
 
+    /// <summary>A header row: the dialog's title and a close icon.</summary>
+    protected (TextView Title, ImageView Close) AddHeader()
+    {
+        var header = ViewBuilder.CreateView<LinearLayout>(Context, ViewBuilder.Match, ViewBuilder.Wrap, Content);
+        header.SetPadding(Dimensions.Padding);
+        var title = ViewBuilder.CreateView<TextView>(Context, 0, ViewBuilder.Wrap, header);
+        title.SetWeight(1);
+        title.SetSize(Dimensions.FontTitleSize);
+        title.SetFont(Fonts.PrimaryFontBlack.ToFont());
+        var close = ViewBuilder.CreateView<ImageView>(Context, Dimensions.IconSize);
+        close.SetImageDrawable(Images.IconCloseDialog.ToDrawable());
+        header.AddView(close);
+        return (title, close);
+    }
+
     protected virtual void Bind()
     {
     }

@@ -22,15 +22,7 @@ public class RideParticipateDialog : BaseDialog<RideParticipateViewModel>
 
     protected override void CreateUI()
     {
-        var header = ViewBuilder.CreateView<LinearLayout>(Context, ViewBuilder.Match, ViewBuilder.Wrap, Content);
-        header.SetPadding(Dimensions.Padding);
-        _title = ViewBuilder.CreateView<TextView>(Context, 0, ViewBuilder.Wrap, header);
-        _title.SetWeight(1);
-        _title.SetSize(Dimensions.FontTitleSize);
-        _title.SetFont(Fonts.PrimaryFontBlack.ToFont());
-        _close = ViewBuilder.CreateView<ImageView>(Context, Dimensions.IconSize);
-        _close.SetImageDrawable(Images.IconCloseDialog.ToDrawable());
-        header.AddView(_close);
+        (_title, _close) = AddHeader();
 
         _waiver = ViewBuilder.CreateView<CheckBox>(Context, ViewBuilder.Match, ViewBuilder.Wrap, Content);
         _waiver.SetPadding(Dimensions.Padding, Dimensions.Padding16);
