@@ -57,6 +57,25 @@ public class ParticipateTests
     }
 
     [Fact]
+    public async Task Messages_sent_while_the_app_was_in_the_background_are_replayed_when_it_comes_back()
+    {
+        await using var app = await TalralinDevice.Start();
+        var sunday = await Get<IRidesApi>().FetchRide(Guid.Parse(Sunday));
+        var signalR = Get<SignalRService>();
+        await Wait.For(() => signalR.LastPingReceived > default(DateTime) ? signalR : null);
+
+        app.Device.Background();
+        await Wait.For(() => signalR.ConnectionActive ? null : signalR);
+        Assert.True(await Get<IRidesApi>().Subscribe(false, Guid.Parse(Sunday), ParticipateStatus.Interested, null));
+        await Task.Delay(300);
+        Assert.Equal(ParticipateStatus.Unknown, sunday.ParticipateStatus);
+        app.Device.Foreground();
+
+        await Wait.For(() => sunday.ParticipateStatus == ParticipateStatus.Interested ? sunday : null);
+        Assert.Contains(sunday.Participants, p => p.Id == "m-anna" && p.Status == ParticipateStatus.Interested);
+    }
+
+    [Fact]
     public async Task The_participate_command_asks_how_the_member_takes_part_or_offers_the_waiting_list_of_a_full_group()
     {
         await using var app = await TalralinDevice.Start();
