@@ -21,6 +21,9 @@ public class ParticipateTests
         app.Server.Services.GetRequiredService<IHubContext<Server.TalralinHub>>().Clients.All.SendAsync("OnRideSubscription", new Server.RideSubscription(Guid.Parse(rideId),
             (Server.ParticipateStatus)status, count, new Server.RideMember { Id = memberId, FirstName = firstName, LastName = "Jansen", Status = (Server.ParticipateStatus)status }, DateTime.UtcNow, DateTime.Now));
 
+    /// <summary>The ride's participants, read on the main thread, where the hub's updates change them.</summary>
+    private static RideMember[] Participants(BaseRide ride) => Microsoft.Maui.ApplicationModel.MainThread.InvokeOnMainThreadAsync(() => ride.Participants.ToArray()).Result;
+
     private static Server.Participant OnServer(TalralinDevice app, string rideId) =>
         app.Server.Services.GetRequiredService<Server.ClubData>().Rides.Single(r => r.Id == Guid.Parse(rideId)).Participants.SingleOrDefault(p => p.MemberId == "m-anna");
 
@@ -37,17 +40,17 @@ public class ParticipateTests
 
         await Send(app, Sunday, "m-cor", "Cor", ParticipateStatus.Yes, 3);
         await Wait.For(() => sunday.ParticipantsCount == 3 && detailed.ParticipantsCount == 3 ? detailed : null);
-        Assert.Equal(["Bas", "Cor", "Dirk", "Eva"], detailed.Participants.Select(p => p.FirstName));
-        Assert.Equal("m-cor", sunday.Participants[0].Id);
+        Assert.Equal(["Bas", "Cor", "Dirk", "Eva"], Participants(detailed).Select(p => p.FirstName));
+        Assert.Equal("m-cor", Participants(sunday)[0].Id);
         Assert.Equal(ParticipateStatus.Unknown, detailed.ParticipateStatus);
 
         await Send(app, Sunday, "m-cor", "Cor", ParticipateStatus.No, 2);
         await Wait.For(() => sunday.ParticipantsCount == 2 && detailed.ParticipantsCount == 2 ? detailed : null);
-        Assert.DoesNotContain(detailed.Participants.Concat(sunday.Participants), p => p.Id == "m-cor");
+        Assert.DoesNotContain(Participants(detailed).Concat(Participants(sunday)), p => p.Id == "m-cor");
 
         Assert.True(await api.Subscribe(false, Guid.Parse(Sunday), ParticipateStatus.Yes, null));
         await Wait.For(() => detailed.UserIsParticipating && sunday.UserIsParticipating ? detailed : null);
-        Assert.Equal(["Anna", "Bas", "Dirk", "Eva"], detailed.Participants.Select(p => p.FirstName));
+        Assert.Equal(["Anna", "Bas", "Dirk", "Eva"], Participants(detailed).Select(p => p.FirstName));
         Assert.Equal(3, detailed.ParticipantsCount);
 
         await Send(app, Guid.NewGuid().ToString(), "m-cor", "Cor", ParticipateStatus.Yes, 1);
@@ -72,7 +75,7 @@ public class ParticipateTests
         app.Device.Foreground();
 
         await Wait.For(() => sunday.ParticipateStatus == ParticipateStatus.Interested ? sunday : null);
-        Assert.Contains(sunday.Participants, p => p.Id == "m-anna" && p.Status == ParticipateStatus.Interested);
+        Assert.Contains(Participants(sunday), p => p.Id == "m-anna" && p.Status == ParticipateStatus.Interested);
     }
 
     [Fact]
@@ -90,7 +93,7 @@ public class ParticipateTests
         Assert.True(device.Tap("I'm riding"));
         await Wait.For(() => sunday.UserIsParticipating && device.Dialogs.Count == 0 ? sunday : null);
         Assert.Equal((3, ParticipateStatus.Yes), (sunday.ParticipantsCount, (ParticipateStatus)OnServer(app, Sunday).Status));
-        Assert.Contains(sunday.Participants, p => p.Id == "m-anna");
+        Assert.Contains(Participants(sunday), p => p.Id == "m-anna");
 
         var coast = await api.FetchRide(Guid.Parse(Coast));
         command.Execute(coast);
@@ -123,6 +126,6 @@ public class ParticipateTests
         Assert.True(device.Tap("A group (30 km/h)"));
         await Wait.For(() => gravel.ParticipateStatus == ParticipateStatus.Waiting ? gravel : null);
         Assert.Equal("l-a", OnServer(app, Gravel).LabelId);
-        Assert.Equal("A group (30 km/h)", (await Wait.For(() => gravel.Participants.FirstOrDefault(p => p.Id == "m-anna"))).ParticipateLabel.Title);
+        Assert.Equal("A group (30 km/h)", (await Wait.For(() => Participants(gravel).FirstOrDefault(p => p.Id == "m-anna"))).ParticipateLabel.Title);
     }
 }
