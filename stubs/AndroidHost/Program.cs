@@ -94,7 +94,8 @@ async Task Report()
 // Opens the view model through the app's navigation service, with the parameter it takes (an enum value or a date) when one is given.
 async Task Open(string text)
 {
-    var (name, value) = (text.Split(' ', 2)[0], text.Contains(' ') ? text.Split(' ', 2)[1] : null);
+    var words = text.Split(' ', 2);
+    var (name, value) = (words[0], words.ElementAtOrDefault(1));
     var type = typeof(App).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(IMvxViewModel).IsAssignableFrom(t));
     if (type == null)
     {

@@ -17,7 +17,8 @@ namespace Android.App
     public class StandInDevice : IDevice
     {
         private readonly object _gate = new();
-        private readonly List<Activity> _task = [], _created = [];
+        private readonly List<Activity> _task = [];
+        private Activity _launched; // the first activity the last launch created
         private readonly Dictionary<Activity, int> _states = new();
         private const int Created = 1, Started = 2, Resumed = 3;
         private int _statusBars = 24, _navigationBars = 48, _keyboard;
@@ -83,9 +84,9 @@ namespace Android.App
         /// <summary>Taps the app's icon: starts the launcher activity (returned even when it has already moved on and finished).</summary>
         public T Launch<T>() where T : Activity
         {
-            var intent = new Intent(Application, typeof(T)) { Action = Intent.ActionMain }.AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask);
-            StartActivity(Application, intent);
-            return (T)_created.LastOrDefault(a => a.Intent == intent);
+            _launched = null;
+            StartActivity(Application, new Intent(Application, typeof(T)) { Action = Intent.ActionMain }.AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask));
+            return (T)_launched;
         }
 
         public void StartActivity(Context context, Intent intent)
@@ -199,7 +200,7 @@ namespace Android.App
             activity.Application = Application;
             activity.Intent = intent;
             _task.Add(activity);
-            _created.Add(activity);
+            _launched ??= activity;
             return activity;
         }
 

@@ -1,3 +1,5 @@
+using Zaldenia.Core;
+
 namespace Zaldenia.Talralin.Core.Common;
 
 public static class Extensions
@@ -8,4 +10,8 @@ public static class Extensions
 
     public static string FirstCharToUpper(this string text) =>
         string.IsNullOrEmpty(text) ? text : char.ToUpper(text[0]) + text[1..];
+
+    /// <summary>The enum value's text: its translated [Display] key (the framework's list items of the enum).</summary>
+    public static string ToDisplayText(this Enum value) =>
+        value.GetType().ConvertEnumToListItems().Single(item => item.Id == Convert.ToInt32(value).ToString()).Title;
 }

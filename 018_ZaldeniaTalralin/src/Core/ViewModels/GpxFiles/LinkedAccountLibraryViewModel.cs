@@ -1,7 +1,5 @@
-using System.Reflection;
-using Zaldenia.Core;
-using Zaldenia.Core.Attributes;
 using Zaldenia.Core.Common;
+using Zaldenia.Talralin.Core.Common;
 using Zaldenia.Talralin.Core.SAL;
 using Zaldenia.Talralin.Core.Services;
 using Zaldenia.Talralin.Core.Services.Contracts;
@@ -30,7 +28,7 @@ public class LinkedAccountLibraryViewModel : AppViewModel<LinkedAccountType>
     public override void Prepare(LinkedAccountType account)
     {
         _service = account == LinkedAccountType.Strava ? new LinkedAccountService(GetService<IStravaApi>()) : new LinkedAccountService(GetService<IRWGPSApi>());
-        Title = typeof(LinkedAccountType).GetField(account.ToString())!.GetCustomAttribute<DisplayAttribute>()!.Key.Translate();
+        Title = account.ToDisplayText();
     }
 
     protected override async Task Load() => Items = await _service.FetchGpxFiles(0, PageSize);

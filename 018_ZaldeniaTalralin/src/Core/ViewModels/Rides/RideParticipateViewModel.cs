@@ -1,4 +1,3 @@
-using System.Reflection;
 using Newtonsoft.Json;
 using Zaldenia.Core;
 using Zaldenia.Core.Attributes;
@@ -32,7 +31,7 @@ public class RideParticipateViewModel : AppViewModel
         _participateService = participateService;
         Title = ride.Title;
         Choices = new[] { ParticipateStatus.Yes, ParticipateStatus.No, ParticipateStatus.Interested }
-            .Select(status => new ZaldeniaCommand(p => Choose(status)) { Text = Display(status) }).ToArray();
+            .Select(status => new ZaldeniaCommand(p => Choose(status)) { Text = status.ToDisplayText() }).ToArray();
     }
 
     public bool IsWaiverEnabled => _ride.IsWaiverEnabled;
@@ -93,9 +92,6 @@ public class RideParticipateViewModel : AppViewModel
             Utils.TrackError(e);
         }
     }
-
-    private static string Display(ParticipateStatus status) =>
-        typeof(ParticipateStatus).GetField(status.ToString())!.GetCustomAttribute<DisplayAttribute>()!.Key.Translate();
 
     #region Translations
 
