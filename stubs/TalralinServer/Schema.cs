@@ -19,14 +19,17 @@ public class RideMember
     public Label? ParticipateLabel { get; set; }
 }
 
-/// <summary>A ride as the signed-in member sees it: their own status, the participants (all but those who said no), how many ride along.</summary>
+/// <summary>
+/// A ride as the signed-in member sees it: their own status, the participants, how many ride along. A single ride (detailed) lists all
+/// but those who said no; a ride in a list holds the riders (Yes) only, as the app's OnRideSubscription keeps a listed ride.
+/// </summary>
 public class RideResult
 {
-    public RideResult(Ride ride, ClubData data)
+    public RideResult(Ride ride, ClubData data, bool detailed = false)
     {
         (Id, Title, Description, StartTime) = (ride.Id.ToString(), ride.Title, ride.Description, ride.StartTime);
         (LimitGroupSize, MaxGroupSize, IsWaiverEnabled, RideSplitGroupId, RideSplitLabels) = (ride.LimitGroupSize, ride.MaxGroupSize, ride.IsWaiverEnabled, ride.RideSplitGroupId, ride.RideSplitLabels);
-        Participants = ride.Participants.Where(p => p.Status != ParticipateStatus.No).Select(p => Mutation.ToRideMember(ride, p, data)).OrderBy(m => m.FirstName).ThenBy(m => m.LastName).ToList();
+        Participants = ride.Participants.Where(p => detailed ? p.Status != ParticipateStatus.No : p.Status == ParticipateStatus.Yes).Select(p => Mutation.ToRideMember(ride, p, data)).OrderBy(m => m.FirstName).ThenBy(m => m.LastName).ToList();
         ParticipantsCount = ride.Participants.Count(p => p.Status == ParticipateStatus.Yes);
         ParticipateStatus = ride.Participants.Find(p => p.MemberId == data.SignedInMemberId)?.Status ?? ParticipateStatus.Unknown;
     }
@@ -98,7 +101,7 @@ public class Query
     public static RideResult Ride([FromServices] ClubData data, Guid id)
     {
         lock (data)
-            return new RideResult(Find(data, id), data);
+            return new RideResult(Find(data, id), data, detailed: true);
     }
 
     public static RideSegment Rides([FromServices] ClubData data, string clubId, FetchType type, int skip, int take)

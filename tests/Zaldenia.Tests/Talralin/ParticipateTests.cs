@@ -118,6 +118,7 @@ public class ParticipateTests
         await Wait.For(() => training.ParticipateStatus == ParticipateStatus.No ? training : null);
         Assert.Equal(ParticipateStatus.No, (ParticipateStatus)OnServer(app, Training).Status);
 
+        await Get<SignalRService>().Disconnect(); // only the app's own update applies: it keeps the group chosen in the menu
         var gravel = await api.FetchRide(Guid.Parse(Gravel));
         command.Execute(gravel);
         await Wait.For(() => device.Dialogs.Count == 1 ? device : null);

@@ -273,6 +273,7 @@ public class ParticipateService : BaseService, ISignalRService
 			{
 				var member = JsonConvert.DeserializeObject<RideMember>(JsonConvert.SerializeObject(Data.Member));
 				member.Status = status;
+				member.ParticipateLabel = ride.RideSplitLabels.FirstOrDefault(i => i.Id == labelId);
 				OnRideSubscription(new OnRideSubscriptionRequest
 				{
 					RideId = Guid.Parse(ride.Id),
