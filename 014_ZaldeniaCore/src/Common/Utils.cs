@@ -118,13 +118,13 @@ namespace Zaldenia.Core.Common
 
         public static string CleanTags(string text)
         {
-            var reg = new Regex(@"\[\#.*\#\]", RegexOptions.Multiline);
+            var reg = new Regex(@"\[\#.*?\#\]", RegexOptions.Multiline);
             return reg.Replace(text, string.Empty);
         }
 
         public static bool CheckForHtml(string text)
         {
-            if (Regex.IsMatch(text, @"<(\s*[(\/?)\w+]*)"))
+            if (Regex.IsMatch(text, @"<(\s*\/?\w+)[^<>]*>"))
                 return true;
             return false;
         }
@@ -132,9 +132,9 @@ namespace Zaldenia.Core.Common
         public static async Task<byte[]> DownloadImage(Uri ImageUri)
         {
             using var client = new HttpClient();
-            var stream = await client.GetStreamAsync(ImageUri);
+            using var stream = await client.GetStreamAsync(ImageUri);
             using var memoryStream = new System.IO.MemoryStream();
-            stream.CopyTo(memoryStream);
+            await stream.CopyToAsync(memoryStream);
             return memoryStream.ToArray();
         }
 

@@ -63,9 +63,9 @@ namespace Zaldenia.Core.Controllers
                 }
                 ZaldeniaCore.Log($"[BaseAccountController] Logged in as {_CurrentAccount?.DisplayName}");
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                Modules.AppCenter?.TrackError(e, null);
             }
 
         }
@@ -100,7 +100,7 @@ namespace Zaldenia.Core.Controllers
 
         public Task Save(Account CurrentAccount)
         {
-            if (CurrentAccount == null || !IsLoggedIn)
+            if (CurrentAccount == null)
             {
                 ZaldeniaCore.Log("[BaseAccountController] Could not save Account, -> Null");
                 return Task.CompletedTask;

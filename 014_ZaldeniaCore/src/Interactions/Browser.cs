@@ -26,12 +26,13 @@ namespace Zaldenia.Core.Interactions
                 await Microsoft.Maui.ApplicationModel.Browser.OpenAsync(uri, launchMode);
         }
 
-        public static async Task OpenAsync(string uri, BrowserLaunchOptions options)
+        public static async Task<bool> OpenAsync(string uri, BrowserLaunchOptions options)
         {
             if (IsWindows)
                 InteractionsService.OpenUrl(null, uri, options.LaunchMode == BrowserLaunchMode.External);
             else
-                await Microsoft.Maui.ApplicationModel.Browser.OpenAsync(uri, options);
+                return await Microsoft.Maui.ApplicationModel.Browser.OpenAsync(uri, options);
+            return true;
         }
 
         public static Task OpenAsync(Uri uri)
@@ -46,8 +47,7 @@ namespace Zaldenia.Core.Interactions
 
         public static async Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options)
         {
-            await OpenAsync(uri.ToString(), options);
-            return true;
+            return await OpenAsync(uri.ToString(), options);
         }
 
         private static bool IsWindows => DeviceInfo.Platform == DevicePlatform.Unknown;

@@ -27,8 +27,8 @@ public class LocationTests
 {
     private static readonly Location Dam = new(52.3731, 4.8926);
 
-    /// <summary>Starts the app and plays the platform: it grants or refuses the location and answers each GPS start with a fix, a moment later.</summary>
-    private static async Task<(IGpsService, List<GpsRequestEventArgs>)> Start(PermissionType granted)
+    /// <summary>Starts the app and plays the platform: the user grants or refuses each permission request in turn (the last answer stays), and each GPS start gets a fix, each a moment later.</summary>
+    private static async Task<(IGpsService, List<GpsRequestEventArgs>)> Start(params PermissionType[] answers)
     {
         await TestSetup.Start();
         var gps = Mvx.IoCProvider.Resolve<IGpsService>();
@@ -39,7 +39,12 @@ public class LocationTests
             if (e.Type != GpsType.Stopped)
                 Task.Run(() => gps.DoLocationUpdate(Dam));
         };
-        Mvx.IoCProvider.Resolve<IInteractionsService>().OnInteractionRequest += (s, e) => (e as RequestPermissionEventArgs)?.Callback(granted);
+        var answered = 0;
+        Mvx.IoCProvider.Resolve<IInteractionsService>().OnInteractionRequest += (s, e) =>
+        {
+            var answer = answers[Math.Min(answered++, answers.Length - 1)];
+            Task.Delay(100).ContinueWith(_ => (e as RequestPermissionEventArgs)?.Callback(answer));
+        };
         return (gps, requests);
     }
 
@@ -101,6 +106,22 @@ public class LocationTests
         {
             Geocoding.Places.Clear();
         }
+    }
+
+    [Fact]
+    public async Task Asking_again_for_the_location_waits_for_the_new_answer_and_keeps_the_running_gps()
+    {
+        var (gps, _) = await Start(PermissionType.Camera, PermissionType.Location);
+        var locations = Mvx.IoCProvider.Resolve<LocationService>();
+        Assert.Null(await locations.GetLocation());
+
+        Assert.Same(Dam, await locations.GetLocation(forcePermission: true));
+        var again = locations.GetLocation(0, forcePermission: true);
+        await Task.Delay(300);
+        Assert.True(gps.Started);
+        gps.DoLocationUpdate(Dam);
+        Assert.Same(Dam, await again);
+        Assert.True(locations.HasPermission);
     }
 
     [Fact]

@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+
 namespace Zaldenia.Core.Services.Locations
 {
     public class GeoLocationData
@@ -6,6 +8,6 @@ namespace Zaldenia.Core.Services.Locations
         public string Zip { get; set; }
         public string City { get; set; }
         public string Country { get; set; }
-        public string AddressString => $"{Street} {Zip} {City} {Country}".Trim().Replace("  ", " ");
+        public string AddressString => Regex.Replace($"{Street} {Zip} {City} {Country}".Trim(), " {2,}", " ");
     }
 }

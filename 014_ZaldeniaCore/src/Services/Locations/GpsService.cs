@@ -14,12 +14,12 @@ namespace Zaldenia.Core.Services.Locations
 
         public void DoLocationUpdate(Location gpsLocation)
         {
-            if (Started)
+            if (Started && CurrentViewModel is { } viewModel)
             {
                 LastLocation = gpsLocation;
-                CurrentViewModel.UpdateLocation(gpsLocation);
+                viewModel.UpdateLocation(gpsLocation);
                 if (State == GpsType.Once)
-                    Stop(CurrentViewModel);
+                    Stop(viewModel);
             }
             else
                 throw new InvalidOperationException("Not started...");

@@ -50,6 +50,7 @@ namespace Zaldenia.Core.Services.Locations
 					if (forcePermission || HasAskedForPermission == false)
 					{
 						HasAskedForPermission = true;
+						HasPermission = null;
 						new RequestPermissionCommand<LocationService>(PermissionType.Location, this, (permissionType, objectArgument, requestPermisionEvent) =>
 						{
 							PermissionCallback(locationAccuracy, intervalMiliseconds, permissionType, objectArgument, requestPermisionEvent);
@@ -102,10 +103,13 @@ namespace Zaldenia.Core.Services.Locations
         void PermissionCallback(LocationAccuracy locationAccuracy, int intervalMiliseconds, PermissionType arg1, object arg2, Events.RequestPermissionEventArgs arg3)
         {
             PermissionGrantedOn = DateTime.UtcNow;
-            if (arg1.HasFlag(PermissionType.Location) && !GpsService.Started)
+            if (arg1.HasFlag(PermissionType.Location))
             {
                 HasPermission = true;
-                GpsService.Start(this, GpsType.Geo, locationAccuracy, intervalMiliseconds);
+                if (!GpsService.Started)
+                {
+                    GpsService.Start(this, GpsType.Geo, locationAccuracy, intervalMiliseconds);
+                }
             }
             else
             {

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Zaldenia.Core.Base.BL;
 using Zaldenia.Core.Base.Services.Locations.Contracts;
@@ -30,7 +31,7 @@ namespace Zaldenia.Core.Base.Services.Locations
         public string City { get; set; }
         public string Country { get; set; }
 
-        public string AddressString => (Street + " " + Zip + " " + City + " " + Country).Trim().Replace("  ", " ");
+        public string AddressString => Regex.Replace((Street + " " + Zip + " " + City + " " + Country).Trim(), " {2,}", " ");
     }
 
     public class GeoLocationService

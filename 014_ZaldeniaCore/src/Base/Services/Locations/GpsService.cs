@@ -20,13 +20,13 @@ namespace Zaldenia.Core.Base.Services.Locations
 
         public void DoLocationUpdate(Location gpsLocation)
         {
-            if (Started)
+            if (Started && CurrentViewModel is { } viewModel)
             {
                 LastLocation = gpsLocation;
-                CurrentViewModel.UpdateLocation(gpsLocation);
+                viewModel.UpdateLocation(gpsLocation);
 
                 if (State == GpsType.Updates)
-                    Stop(CurrentViewModel);
+                    Stop(viewModel);
             }
             else throw new InvalidOperationException("Not started...");
         }

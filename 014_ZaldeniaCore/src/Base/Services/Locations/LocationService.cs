@@ -48,6 +48,8 @@ namespace Zaldenia.Core.Base.Services.Locations
                 PermissionGrantedOn = DateTime.MinValue;
                 if (forcePermission || !HasAskedForPermission)
                 {
+                    HasAskedForPermission = true;
+                    HasPermission = null;
                     new RequestPermissionCommand<LocationService>(PermissionType.LocationWhenInUse, this, PermissionCallback)
                         .Execute();
                 }
@@ -83,10 +85,11 @@ namespace Zaldenia.Core.Base.Services.Locations
         private void PermissionCallback(PermissionType arg1, object arg2, RequestPermissionEventArgs arg3)
         {
             PermissionGrantedOn = DateTime.UtcNow;
-            if (arg1.HasFlag(PermissionType.LocationWhenInUse) && !GpsService.Started)
+            if (arg1.HasFlag(PermissionType.LocationWhenInUse))
             {
                 HasPermission = true;
-                GpsService.Start(this, GpsType.Updates);
+                if (!GpsService.Started)
+                    GpsService.Start(this, GpsType.Updates);
             }
             else
                 HasPermission = false;
