@@ -51,7 +51,10 @@ public class FirebaseService
 
         lock (Queue)
         {
-            Queue.Enqueue(() => { LogController.Log(sender, (object)key, value, type); });
+            if (HasConsent)
+                LogController.Log(sender, (object)key, value, type);
+            else
+                Queue.Enqueue(() => { LogController.Log(sender, (object)key, value, type); });
         }
     }
 
@@ -68,7 +71,10 @@ public class FirebaseService
 
         lock (Queue)
         {
-            Queue.Enqueue(action);
+            if (HasConsent)
+                action.Invoke();
+            else
+                Queue.Enqueue(action);
         }
     }
 }

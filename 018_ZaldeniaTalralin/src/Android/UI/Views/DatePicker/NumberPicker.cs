@@ -55,7 +55,7 @@ public class NumberPicker<T> : LinearLayout
     {
         if (e.ActionMasked == MotionEventActions.Down)
             _downY = e.RawY;
-        else if (e.ActionMasked == MotionEventActions.Up)
+        else if (e.ActionMasked == MotionEventActions.Up && Items.Count > 0)
         {
             var rowHeight = Math.Max(1, Height / _rows.Length);
             var position = Math.Clamp(_position + (int)Math.Round((_downY - e.RawY) / rowHeight), 0, Items.Count - 1);
