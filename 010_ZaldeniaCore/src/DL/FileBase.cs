@@ -90,11 +90,11 @@ namespace Zaldenia.Core.DL
         {
             var key = KeyProperty(typeof(T));
             var id = key?.GetValue(item);
-            if (key != null && (id == null || id.Equals(0)))
+            if (key != null && (id == null || id.Equals(0) || id.Equals(0L) || id.Equals(Guid.Empty)))
             {
-                id = key.PropertyType == typeof(int)
-                    ? Directory.GetFiles(TableFolder<T>(), "*.json").Select(Read<T>).Select(i => (int)key.GetValue(i)!).DefaultIfEmpty(0).Max() + 1
-                    : Guid.NewGuid().ToString();
+                id = key.PropertyType == typeof(int) || key.PropertyType == typeof(long)
+                    ? Convert.ChangeType(Directory.GetFiles(TableFolder<T>(), "*.json").Select(Read<T>).Select(i => Convert.ToInt64(key.GetValue(i))).DefaultIfEmpty(0).Max() + 1, key.PropertyType)
+                    : key.PropertyType == typeof(Guid) ? Guid.NewGuid() : Guid.NewGuid().ToString();
                 key.SetValue(item, id);
             }
             File.WriteAllBytes(ItemPath<T>(id ?? Guid.NewGuid()), Protect(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(item)), true));

@@ -36,4 +36,18 @@ public class FileBaseTests
         Assert.Equal("Sunday ride", store.GetItem<CalendarRequest>(calendar.Id).Title);
         Assert.NotEqual(0, calendar.Id);
     }
+
+    [Fact]
+    public async Task New_entities_whose_guid_key_is_blank_each_get_their_own_file()
+    {
+        await TestSetup.Start(typeof(FileBase));
+        var first = new AuthenticateResponse { PublicKey = "first" };
+        var second = new AuthenticateResponse { PublicKey = "second" };
+        first.Save();
+        second.Save();
+
+        var store = new FileBase();
+        Assert.Equal("first", store.GetItem<AuthenticateResponse>(first.ClientId).PublicKey);
+        Assert.Equal("second", store.GetItem<AuthenticateResponse>(second.ClientId).PublicKey);
+    }
 }
