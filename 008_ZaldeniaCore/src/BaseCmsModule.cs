@@ -123,7 +123,7 @@ namespace Zaldenia.Core
         /// </summary>
         public static Task SyncCms()
         {
-            return (Instance?.DoSyncCms() ?? Task.CompletedTask).ContinueWith(task => !task.IsFaulted);
+            return (Instance?.DoSyncCms() ?? Task.CompletedTask).ContinueWith(task => task.IsFaulted ? throw task.Exception.InnerException : true);
         }
 
 
@@ -140,7 +140,7 @@ namespace Zaldenia.Core
             InternalConfiguration = DoGetConfiguration();
 
             //Lets check if core database module has been loaded
-            if (Modules.Database == null && Configuration?.DatabaseType == null)
+            if (Modules.Database == null && Configuration?.DatabaseType != null)
             {
                 if (!await Modules.Load(coreAssembly, Configuration?.DatabaseType))
                 {

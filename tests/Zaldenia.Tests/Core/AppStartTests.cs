@@ -1,8 +1,10 @@
 using MvvmCross;
 using Zaldenia.Core;
+using Zaldenia.Core.Attributes;
 using Zaldenia.Core.BL;
 using Zaldenia.Core.Commands;
 using Zaldenia.Core.Controllers;
+using Zaldenia.Core.DL;
 using Zaldenia.Core.Services;
 using Zaldenia.Core.ViewModels;
 using Xunit;
@@ -17,6 +19,15 @@ public class ParameterViewModel : ViewModel<string>
     public override void Prepare(string parameter) => Parameter = parameter;
 }
 
+public class ClubCmsConfigurationAttribute : BaseCmsConfigurationAttribute;
+
+/// <summary>An app's CMS module whose configuration names the file store as its database.</summary>
+[ClubCmsConfiguration(DatabaseType = typeof(FileBaseDatabase))]
+public class ClubCms : BaseCmsModule<ClubCmsConfigurationAttribute>
+{
+    public override Task DoSyncCms() => Task.CompletedTask;
+}
+
 public class AppStartTests
 {
     [Fact]
@@ -29,6 +40,14 @@ public class AppStartTests
         Assert.Contains(typeof(RecordingAppCenter).Assembly, Modules.LoadedAssemblies);
         Assert.IsType<TestCoreConfigurationAttribute>(ZaldeniaCore.Configuration);
         Assert.IsType<TestSplashViewModel>(setup.Presenter.Shown[0]);
+    }
+
+    [Fact]
+    public async Task A_cms_module_loads_the_database_its_configuration_names()
+    {
+        await TestSetup.Start(typeof(ClubCms));
+
+        Assert.IsType<FileBaseDatabase>(Modules.Database);
     }
 
     [Fact]
