@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -30,6 +31,10 @@ public class ClubRestClient : BaseRestClient
     public ClubRestClient(string baseUrl, RestApiOptions options) : base(baseUrl, options) => RetryCountDelay = 0;
 
     public List<string> Hooks { get; } = [];
+
+    public ConcurrentQueue<object> Changed { get; } = new();
+
+    public override void OnDataChanged<TResult>(TResult result) => Changed.Enqueue(result);
 
     protected override Task<string?> GetToken() => Task.FromResult<string?>("secret-token");
 
@@ -100,7 +105,9 @@ public class RestClientTests
     {
         await using var server = await CountingServer(n => Task.Delay(n > 1 ? 300 : 0));
         var client = new ClubRestClient(server.Url, RestApiOptions.EnableCaching | RestApiOptions.EnableStorageCaching | RestApiOptions.FetchOfflineAndUpdate);
-        Assert.Equal("news 1", (await client.GetItem("news", _ => { })).Result.Data.Name);
+        var first = await client.GetItem("news", _ => { });
+        Assert.Equal("news 1", first.Result.Data.Name);
+        Assert.Contains(first.Result, client.Changed);
         await Wait.For(() => client.Stored("news"));
 
         var update = new TaskCompletionSource<SimpleResponse<Item>>();

@@ -26,6 +26,7 @@ public class GetRequest<TResult> : GetRequest
     public override void OnDataChanged<T>(T result)
     {
         OnData?.Invoke((object)result as TResult);
+        base.OnDataChanged(result);
     }
 }
 
