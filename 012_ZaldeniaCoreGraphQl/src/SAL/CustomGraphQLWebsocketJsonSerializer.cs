@@ -137,8 +137,8 @@ namespace Zaldenia.Core.GraphQl.SAL
 
         private void FixSerialisers()
         {
-            Parent.JsonSerializerSettings?.Converters?.Clear();
-            Parent = new(GraphQl.Configuration.GetSerializerSettings());
+            Parent?.JsonSerializerSettings?.Converters?.Clear();
+            CreateSerializer();
         }
     }
 }
