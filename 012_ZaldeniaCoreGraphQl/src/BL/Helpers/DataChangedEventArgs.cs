@@ -2,9 +2,9 @@ namespace Zaldenia.Core.GraphQl.BL.Helpers;
 
 public class DataChangedEventArgs : EventArgs
 {
-    private string TypeName { get; }
-    private IGraphQLInput Input { get; }
-    private object Result { get; }
+    public string TypeName { get; }
+    public IGraphQLInput Input { get; }
+    public object Result { get; }
 
     public DataChangedEventArgs(
         string typeName,
