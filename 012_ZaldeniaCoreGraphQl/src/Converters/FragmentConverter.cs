@@ -39,7 +39,7 @@ namespace Zaldenia.Core.GraphQl.Converters
                     };
 
                 var serializerInner = JsonSerializer.CreateDefault(_Settings);
-                return serializer.Deserialize(new JTokenReader(jObject), type);
+                return serializerInner.Deserialize(new JTokenReader(jObject), type);
             }
             catch (Exception e)
             {

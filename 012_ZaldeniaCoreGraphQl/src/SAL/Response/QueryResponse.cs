@@ -13,6 +13,6 @@ namespace Zaldenia.Core.GraphQl.SAL.Response
             where T : class => Responses.SingleOrDefault(i => i.Query.StartsWith(queryName + parameters))?.result as T;
 
         public T? GetResponse<T>()
-            where T : class => Responses.Single(i => i.ResultType == typeof(T))?.result as T;
+            where T : class => Responses.SingleOrDefault(i => i.ResultType == typeof(T))?.result as T;
     }
 }
