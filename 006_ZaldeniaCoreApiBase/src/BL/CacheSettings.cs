@@ -14,6 +14,7 @@ public class CacheSettings
         AllowFileCache = defaultConfig?.AllowFileCache ?? AllowFileCache;
         IsCacheEnabled = defaultConfig?.IsCacheEnabled ?? IsCacheEnabled;
         ShadowFetchEnabled = defaultConfig?.ShadowFetchEnabled ?? ShadowFetchEnabled;
+        ShadowFetchOnlineFirst = defaultConfig?.ShadowFetchOnlineFirst ?? ShadowFetchOnlineFirst;
     }
 
     public TimeSpan CacheDuration { get; set; } = TimeSpan.FromMinutes(15);
