@@ -11,7 +11,7 @@ public class FileEntry
         {
             File = file;
             string[] parts = file.Name.Replace(".Json", string.Empty).Split('_');
-            Key = Encoding.UTF8.GetString(Convert.FromBase64String(parts[1]));
+            Key = Encoding.UTF8.GetString(Convert.FromBase64String(parts[1].Replace('-', '/')));
             ExpiresAt = new(long.Parse(parts[2]));
             if (parts.Length > 3)
                 AppVersion = parts[3];

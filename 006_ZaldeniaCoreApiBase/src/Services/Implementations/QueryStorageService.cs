@@ -97,7 +97,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
         Task tRemove = Remove(entry.Key);
         string jsonString = JsonConvert.SerializeObject(result, Formatting.Indented);
         byte[] keyBytes = Encoding.UTF8.GetBytes(entry.Key);
-        string base64 = Convert.ToBase64String(keyBytes);
+        string base64 = Convert.ToBase64String(keyBytes).Replace('/', '-');
         string fileName = $"{FilePrefix}_{base64}_{entry.ExpiresOn.Ticks}_{Version}.Json";
         string fullFilePath = Path.Combine(CacheDir.FullName, fileName);
         byte[] bytes = Encoding.Unicode.GetBytes(jsonString);
@@ -105,7 +105,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
         File.WriteAllBytes(fullFilePath, bytes);
         FileEntry fileEntry = new(new FileInfo(fullFilePath), bytes);
         lock (Files)
-            Files.Add(entry.Key, fileEntry);
+            Files[entry.Key] = fileEntry;
         entry.FromStorage = true;
     }
 
