@@ -90,7 +90,7 @@ namespace Zaldenia.Core.SignalR.Common
 
         public void RemoveListenerSource()
         {
-            CollectionSource.CollectionChanged -= Source_CollectionChanged;
+            CollectionSource?.CollectionChanged -= Source_CollectionChanged;
 
             OnAdd = null;
             OnRemove = null;
@@ -103,20 +103,14 @@ namespace Zaldenia.Core.SignalR.Common
             {
                 var modelType = typeof(T).GetCustomAttribute<SignalRTypeAttribute>()?.Type ?? typeof(T);
 
-                if (e.OldItems?.Count > 0 && modelType.IsInstanceOfType(e.OldItems[0]))
+                foreach (var model in e.OldItems?.OfType<IListItem>().Where(modelType.IsInstanceOfType) ?? [])
                 {
-                    if (e.OldItems[0] is IListItem model)
-                    {
-                        OnRemove?.Invoke(model);
-                    }
+                    OnRemove?.Invoke(model);
                 }
 
-                if (e.NewItems?.Count > 0 && modelType.IsInstanceOfType(e.NewItems[0]))
+                foreach (var model in e.NewItems?.OfType<IListItem>().Where(modelType.IsInstanceOfType) ?? [])
                 {
-                    if (e.NewItems[0] is IListItem model)
-                    {
-                        OnAdd?.Invoke(model);
-                    }
+                    OnAdd?.Invoke(model);
                 }
             });
         }
