@@ -16,12 +16,12 @@ namespace Zaldenia.Core.GraphQl.Converters
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            var jObject = JObject.Load(reader);
+            var jObject = JToken.ReadFrom(reader) as JObject;
             try
             {
                 var hasFragments = objectType.GetCustomAttribute<HasFragmentsAttribute>(false);
                 if (jObject == null || !CanConvert(objectType))
-                    return jObject.ToObject(objectType);
+                    return jObject?.ToObject(objectType);
 
                 string? typeName = jObject["__typename"]?.Value<string>();
 

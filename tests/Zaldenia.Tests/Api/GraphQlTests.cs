@@ -112,13 +112,14 @@ public class GraphQlTests
     [Fact]
     public async Task Fragment_types_come_back_as_the_named_subclass_and_serialize_again()
     {
-        var (server, client) = await Start(_ => Json("""{"data":{"fragmentRides":[{"__typename":"RoadRide","id":"1","distance":120},{"__typename":"Ride","id":"2"}]}}"""));
+        var (server, client) = await Start(_ => Json("""{"data":{"fragmentRides":[{"__typename":"RoadRide","id":"1","distance":120},{"__typename":"Ride","id":"2"},null]}}"""));
         await using var _ = server;
 
         var rides = (await Query.Create().Register<Ride[]>("fragmentRides").Execute(client)).GetResponse<Ride[]>();
 
         Assert.Equal(120, Assert.IsType<RoadRide>(rides[0]).Distance);
         Assert.IsType<Ride>(rides[1]);
+        Assert.Null(rides[2]);
         var json = new CustomGraphQLWebsocketJsonSerializer().SerializeToString(new GraphQLRequest { Query = "mutation { saveRides }", Variables = new { ride = rides[1], rides } });
         Assert.Contains("\"Distance\":120", json);
         Assert.Contains("{\"ride\":{\"id\":\"2\"", json);
