@@ -46,6 +46,11 @@ namespace Zaldenia.Android.Modules.Notifications.Services
             if ((data.ContainsKey("title") && !string.IsNullOrWhiteSpace(data["title"])) || (data.ContainsKey("body") && !string.IsNullOrWhiteSpace(data["body"])))
             {
                 var notification = NotificationDataUtils.GetDefaultNotification(this);
+                if (notification == null)
+                {
+                    await NotificationManager.ProcessNotification(new SilentNotification(data));
+                    return;
+                }
                 if (data.Count > 0)
                 {
                     if (data.ContainsKey("id"))

@@ -131,6 +131,18 @@ public class NotificationTests
     }
 
     [Fact]
+    public async Task A_message_with_a_title_before_the_module_is_initialized_goes_to_the_notification_controller()
+    {
+        var (device, controller, _) = await Start();
+
+        device.DeliverMessage(new RemoteMessage(new Dictionary<string, string> { ["ride"] = "7" }, new RemoteMessage.Notification("Ride tonight", "Start at 19:00")));
+
+        var silent = Assert.IsType<SilentNotification>(await Wait.For(() => controller.Processed.FirstOrDefault()));
+        Assert.Equal(("Ride tonight", "7"), (silent.Data["title"], silent.Data["ride"]));
+        Assert.Empty(device.Notifications);
+    }
+
+    [Fact]
     public async Task A_new_token_is_stored_and_passed_to_the_notification_controller()
     {
         var (device, controller, _) = await Start();
