@@ -160,7 +160,7 @@ namespace Zaldenia.Android.Base.Mvx.Lifecycle
         public void OnMediaResult(PickMediaResult result) => MediaFileUtils.HandleUriResult(this, result?.Items, _mediaInteractionEventArgs);
         public void OnActivityResult(ActivityResult request)
         {
-            if (request.ResultCode == (int)Result.Ok)
+            if (request.ResultCode == (int)Result.Ok && request.Data?.Data != null)
                 MediaFileUtils.HandleUriResult(this, new[] { request.Data.Data }, _mediaInteractionEventArgs);
         }
         public void OnCameraResult(global::Android.Net.Uri uri) => MediaFileUtils.HandleUriResult(this, new[] { uri }, _mediaInteractionEventArgs, true);

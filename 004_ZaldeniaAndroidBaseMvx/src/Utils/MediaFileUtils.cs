@@ -198,7 +198,7 @@ public class MediaFile
 
 public class ExifData
 {
-    public DateTime DateTime { get; set; }
+    public DateTime? DateTime { get; set; }
 
     public Location Location { get; set; }
 }

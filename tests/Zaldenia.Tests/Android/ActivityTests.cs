@@ -96,11 +96,18 @@ public class ActivityTests
         var camera = device.SystemIntents.Last();
         Assert.Equal((MediaStore.ActionImageCapture, 1), (camera.Action, camera.GetIntExtra("android.intent.extras.CAMERA_FACING", 0)));
         var output = (Uri)camera.GetParcelableExtra(MediaStore.ExtraOutput);
-        File.WriteAllBytes(output.Path, photo);
+        byte[] shot = [0xFF, 0xD8, 0xFF, 0xD9];
+        File.WriteAllBytes(output.Path, shot);
         device.DeliverResult(Result.Ok);
 
-        Assert.Equal(photo, (await Wait.For(() => picked.ElementAtOrDefault(1))).Items.Single().Bytes);
+        var taken = (await Wait.For(() => picked.ElementAtOrDefault(1))).Items.Single();
+        Assert.Equal(shot, taken.Bytes);
+        Assert.InRange(taken.DateTime, DateTime.Now.AddMinutes(-1), DateTime.Now);
         Assert.False(File.Exists(output.Path));
+
+        home.IntentLauncher.Launch(new Intent(Intent.ActionOpenDocument));
+        device.DeliverResult(Result.Ok);
+        Assert.Equal(2, picked.Count);
     }
 
     [Fact]
