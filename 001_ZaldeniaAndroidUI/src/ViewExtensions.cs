@@ -79,7 +79,7 @@ namespace Zaldenia.Android.UI
         {
             if (view is LinearLayout || view.Parent is LinearLayout)
             {
-                ((LinearLayout.LayoutParams)view.LayoutParameters).Weight = weight;
+                (view.LayoutParameters as LinearLayout.LayoutParams)?.Weight = weight;
             }
         }
 

@@ -132,6 +132,7 @@ public class BindingTests
         var icon = ViewBuilder.CreateView<ImageView>(home, 24, 24, box);
         icon.CenterInParent();
         icon.AlignToParent(XAlign.Right, YAlign.Top);
+        ViewBuilder.CreateView<LinearLayout>(home, 24, 24, box).SetWeight(1);
 
         var labelParams = Assert.IsType<LinearLayout.LayoutParams>(label.LayoutParameters);
         Assert.Equal((ViewBuilder.Match, 0, 22, 4, 1f), (row.LayoutParameters.Width, labelParams.Width, labelParams.LeftMargin, labelParams.TopMargin, labelParams.Weight));
