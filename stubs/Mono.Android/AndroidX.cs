@@ -318,7 +318,7 @@ namespace AndroidX.Fragment.App
             });
         }
 
-        public FragmentTransaction Remove(Fragment fragment) =>
+        public FragmentTransaction Remove(Fragment fragment) => fragment == null ? throw new Java.Lang.NullPointerException("Attempt to read from field 'mFragmentManager' on a null object reference") :
             Op(() => _manager.Remove(fragment), () => _manager.Add(fragment, fragment.ContainerId, fragment.Tag));
 
         public FragmentTransaction Hide(Fragment fragment) => Op(() => _manager.SetHidden(fragment, true), () => _manager.SetHidden(fragment, false));

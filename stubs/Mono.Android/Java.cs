@@ -22,6 +22,7 @@ namespace Java.Lang
     public class RuntimeException(string message = null) : Exception(message);
     public class IllegalStateException(string message = null) : RuntimeException(message);
     public class IllegalArgumentException(string message = null) : RuntimeException(message);
+    public class NullPointerException(string message = null) : RuntimeException(message);
 
     public sealed class String(string value) : Object
     {

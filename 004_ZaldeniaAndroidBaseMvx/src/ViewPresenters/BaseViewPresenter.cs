@@ -64,6 +64,13 @@ public class BaseViewPresenter(IEnumerable<Assembly> androidViewAssemblies) : Mv
 
         FrameLayout? containerView = null;
         IZaldeniaBottomNavigationView? zaldeniaBottomNavigationView = null;
+        if (attribute.FragmentHostViewType != null)
+        {
+            var hostView = GetFragmentByViewType(attribute.FragmentHostViewType)?.View;
+            containerView = hostView?.FindViewById<FrameLayout>(attribute.FragmentContentId);
+            zaldeniaBottomNavigationView = hostView?.FindViewById<Google.Android.Material.BottomNavigation.BottomNavigationView>(attribute.BottomNavigationViewId) as IZaldeniaBottomNavigationView;
+        }
+
         if (attribute.ActivityHostViewModelType != null)
         {
             var currentActivityType = GetCurrentActivityViewModelType();
@@ -240,6 +247,12 @@ public class BaseViewPresenter(IEnumerable<Assembly> androidViewAssemblies) : Mv
             return false;
         }
 
+        if (attribute.FragmentHostViewType != null && GetFragmentByViewType(attribute.FragmentHostViewType)?.View?.FindViewById<Google.Android.Material.BottomNavigation.BottomNavigationView>(attribute.BottomNavigationViewId) is IZaldeniaBottomNavigationView hostedView)
+        {
+            hostedView.PerformChangePresentation(hint.ViewModel);
+            return true;
+        }
+
         if (attribute.ActivityHostViewModelType != null)
         {
             var currentActivityType = GetCurrentActivityViewModelType();
@@ -376,7 +389,10 @@ public class BaseViewPresenter(IEnumerable<Assembly> androidViewAssemblies) : Mv
                 var fragment = fragmentManager.FindFragmentByTag(fragmentInfo.Tag);
 
                 adapter.FragmentsInfo.Remove(fragmentInfo);
-                transaction.Remove(fragment!);
+                if (fragment != null)
+                {
+                    transaction.Remove(fragment);
+                }
                 transaction.CommitAllowingStateLoss();
 
                 adapter.NotifyDataSetChanged();

@@ -197,6 +197,40 @@ public class PageFragment : FlyoutFragment<PageViewModel>;
 [FlyoutPresentation(ActivityHostViewModelType = typeof(FlyoutHostViewModel), FlyoutPosition = FlyoutPosition.Right)]
 public class FilterFragment : FlyoutFragment<FilterViewModel>;
 
+public class GarageViewModel : ViewModel;
+public class BikeViewModel : ViewModel;
+public class WheelViewModel : ViewModel;
+public class RouteViewModel : ViewModel;
+public class ClimbViewModel : ViewModel;
+
+/// <summary>A page of Home that holds its own tab bar, tab content and view pager.</summary>
+[MvxFragmentPresentation(ActivityHostViewModelType = typeof(HomeViewModel), FragmentContentId = HomeActivity.ContentId)]
+public class GarageFragment : BaseFragment<GarageViewModel>
+{
+    public const int TabBarId = 2001, TabContentId = 2002, PagerId = 2003;
+
+    public override View OnCreateView(LayoutInflater inflater, ViewGroup container, global::Android.OS.Bundle savedInstanceState)
+    {
+        var root = new LinearLayout(Context);
+        root.AddView(new FrameLayout(Context) { Id = TabContentId });
+        root.AddView(new ZaldeniaBottomNavigationView(Context) { Id = TabBarId });
+        root.AddView(new AndroidX.ViewPager.Widget.ViewPager(Context) { Id = PagerId });
+        return root;
+    }
+}
+
+[ZaldeniaBottomNavigationPresentation(GarageFragment.TabBarId, GarageFragment.TabContentId, null, typeof(GarageFragment))]
+public class BikeFragment : FlyoutFragment<BikeViewModel>;
+
+[ZaldeniaBottomNavigationPresentation(GarageFragment.TabBarId, GarageFragment.TabContentId, null, typeof(GarageFragment))]
+public class WheelFragment : FlyoutFragment<WheelViewModel>;
+
+[MvxViewPagerFragmentPresentation(FragmentHostViewType = typeof(GarageFragment), ViewPagerResourceId = GarageFragment.PagerId)]
+public class RoutePage : FlyoutFragment<RouteViewModel>;
+
+[MvxViewPagerFragmentPresentation(FragmentHostViewType = typeof(GarageFragment), ViewPagerResourceId = GarageFragment.PagerId)]
+public class ClimbPage : FlyoutFragment<ClimbViewModel>;
+
 public static class AndroidDevice
 {
     /// <summary>Starts the app's process on a new stand-in device, taps its icon and waits until the splash has moved on to Home.</summary>

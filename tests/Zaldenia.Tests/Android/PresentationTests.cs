@@ -1,9 +1,12 @@
 using Android.App;
 using Android.Widget;
 using AndroidX.Fragment.App;
+using AndroidX.ViewPager.Widget;
+using MvvmCross.Presenters.Hints;
 using MvvmCross;
 using Zaldenia.Android.Base.Mvx.Common;
 using Zaldenia.Android.Base.Mvx.Extensions;
+using Zaldenia.Android.Base.Mvx.Views;
 using Zaldenia.Core.Services;
 using Xunit;
 
@@ -46,6 +49,25 @@ public class PresentationTests
         Assert.Contains("\"Sure?\"", device.Screen());
         Assert.True(await Navigation.Close(home.SupportFragmentManager.Fragments.OfType<ConfirmDialog>().Single().ViewModel));
         Assert.False(dialog.IsShowing);
+    }
+
+    [Fact]
+    public async Task Tabs_and_pages_hosted_in_a_fragment_are_shown_switched_and_closed_there()
+    {
+        var (_, home) = await AndroidDevice.Start<TestAndroidApplication>();
+        Assert.True(await Navigation.Navigate<GarageViewModel>());
+        var garage = home.SupportFragmentManager.Fragments.OfType<GarageFragment>().Single();
+
+        Assert.True(await Navigation.Navigate<BikeViewModel>());
+        Assert.True(await Navigation.Navigate<WheelViewModel>());
+        Assert.Equal(GarageFragment.TabContentId, home.SupportFragmentManager.Fragments.OfType<BikeFragment>().Single().ContainerId);
+        Assert.True(await Navigation.ChangePresentation(new MvxPagePresentationHint(typeof(WheelViewModel))));
+        Assert.Equal(1, garage.View.FindViewById<ZaldeniaBottomNavigationView>(GarageFragment.TabBarId).SelectedItemId);
+
+        Assert.True(await Navigation.Navigate<RouteViewModel>());
+        Assert.True(await Navigation.Navigate<ClimbViewModel>());
+        Assert.True(await Navigation.Close(Navigation.GetViewModels<ClimbViewModel>().Single()));
+        Assert.Equal(1, garage.View.FindViewById<ViewPager>(GarageFragment.PagerId).Adapter.Count);
     }
 
     [Fact]
