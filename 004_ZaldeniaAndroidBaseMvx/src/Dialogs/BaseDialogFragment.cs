@@ -70,7 +70,7 @@ public abstract class BaseDialogFragment<TViewModel> : MvxDialogFragment<TViewMo
             if (attributes != null)
             {
 #pragma warning disable CA1416
-                attributes.Flags = WindowManagerFlags.Fullscreen;
+                attributes.Flags |= WindowManagerFlags.Fullscreen;
 #pragma warning restore CA1416
                 attributes.Width = -1;
                 attributes.Height = -1;

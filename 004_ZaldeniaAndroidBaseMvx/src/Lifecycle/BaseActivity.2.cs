@@ -186,7 +186,10 @@ namespace Zaldenia.Android.Base.Mvx.Lifecycle
                 if (Window is null)
                     return;
 
-                Window.AddFlags(WindowManagerFlags.TranslucentStatus);
+                if (value)
+                    Window.AddFlags(WindowManagerFlags.TranslucentStatus);
+                else
+                    Window.ClearFlags(WindowManagerFlags.TranslucentStatus);
             }
         }
 

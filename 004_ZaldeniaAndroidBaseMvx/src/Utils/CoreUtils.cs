@@ -89,7 +89,8 @@ namespace Zaldenia.Android.Base.Mvx.Utils
             if (string.IsNullOrWhiteSpace(args.PostalCode) && string.IsNullOrWhiteSpace(args.City))
                 return address;
 
-            address += ", ";
+            if (address.Length > 0)
+                address += ", ";
 
             if (!string.IsNullOrWhiteSpace(args.PostalCode))
                 address += args.PostalCode + " ";

@@ -110,7 +110,7 @@ namespace Zaldenia.Android.Base.Mvx.Utils
             if (!string.IsNullOrEmpty(address))
             {
                 var mapIntent =
-                    new Intent(Intent.ActionView, Uri.Parse("http://maps.google.co.in/maps?q=" + address));
+                    new Intent(Intent.ActionView, Uri.Parse("http://maps.google.co.in/maps?q=" + System.Uri.EscapeDataString(address)));
                 if (mapIntent.ResolveActivity(pm) != null)
                     context.StartActivity(mapIntent);
             }
@@ -183,6 +183,7 @@ namespace Zaldenia.Android.Base.Mvx.Utils
             {
                 Log("Error create file: cannot create file");
                 // Error occurred while creating the File
+                return;
             }
 
             // create and launch intent to invoke external camera app
@@ -271,7 +272,7 @@ namespace Zaldenia.Android.Base.Mvx.Utils
         {
             var webView = new WebView(activity);
             webView.SetWebViewClient(new PrintWebViewClient(activity));
-            var str = Regex.Replace(text, @"\r\n?|\n", "<br />");
+            var str = Regex.Replace(System.Net.WebUtility.HtmlEncode(text), @"\r\n?|\n", "<br />");
             var html = "<html><body>" + str + "</body></html>";
             webView.LoadDataWithBaseURL(null, html, "text/HTML", "UTF-8", null);
         }
@@ -394,7 +395,7 @@ namespace Zaldenia.Android.Base.Mvx.Utils
 
         public static void Url(Context context, string url)
         {
-            if (!url.ToLower().Contains("https://") && !url.ToLower().Contains("http://"))
+            if (!url.ToLower().StartsWith("https://") && !url.ToLower().StartsWith("http://"))
                 return;
 
             var pm = context.PackageManager;
@@ -490,7 +491,7 @@ namespace Zaldenia.Android.Base.Mvx.Utils
 
         private static void Log(string message)
         {
-            var frame = new System.Diagnostics.StackTrace().GetFrame(0);
+            var frame = new System.Diagnostics.StackTrace().GetFrame(1);
             Modules.Debug?.WriteLine(DebugEntity
                     .New($"[{typeof(Zaldenia.Android.Base.Mvx.Utils.InteractionUtils).FullName}][{frame.GetMethod()}] - {message}"));
         }

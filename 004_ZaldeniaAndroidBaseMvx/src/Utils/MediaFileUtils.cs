@@ -69,6 +69,7 @@ public static class MediaFileUtils
             if (mediaFile != null)
             {
                 byte[] _bytes = null;
+                await using (mediaFile.FileStream)
                 await using (MemoryStream ms = new())
                 {
                     await mediaFile.FileStream.CopyToAsync(ms);

@@ -135,7 +135,7 @@ public class ActivityTests
         Assert.Equal("https://talralin.example/rides", intents[1].Data.ToString());
         Assert.Equal("Join us\nhttps://talralin.example/r/7", Chosen(2).GetStringExtra(Intent.ExtraText));
         Assert.Equal((Intent.ActionDial, "tel:3130123"), (intents[3].Action, intents[3].Data.ToString()));
-        Assert.EndsWith("maps?q=Dorpsstraat 1, 3500 AA Utrecht", intents[4].Data.ToString());
+        Assert.EndsWith("maps?q=Dorpsstraat%201%2C%203500%20AA%20Utrecht", intents[4].Data.ToString());
         Assert.Equal(pdf, File.ReadAllBytes(Chosen(5).Data.Path));
         Assert.Equal((Intent.ActionInsert, "Ride"), (intents[6].Action, intents[6].GetStringExtra("title")));
         Assert.Equal("com.strava", intents[7].GetStringExtra("package"));

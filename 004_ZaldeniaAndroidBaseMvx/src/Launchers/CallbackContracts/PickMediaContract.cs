@@ -63,7 +63,7 @@ public class PickMediaContract : ActivityResultContract
 			}
 		}
 
-		if (intent?.Data is { } data)
+		if (intent?.Data is { } data && !items.Contains(data))
 		{
 			items.Add(data);
 		}
