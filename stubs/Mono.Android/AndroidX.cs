@@ -125,6 +125,7 @@ namespace AndroidX.Fragment.App
         public Bundle Arguments { get; set; }
         public string Tag { get; internal set; }
         public int ContainerId { get; internal set; }
+        public int Id => ContainerId;
         public bool IsAdded { get; internal set; }
         public bool IsHidden { get; internal set; }
         public bool IsResumed => State == Resumed;

@@ -203,7 +203,7 @@ public class BaseViewPresenter(IEnumerable<Assembly> androidViewAssemblies) : Mv
         OnFragmentChanging(transaction, mvxFragment, attribute, request);
         foreach (var existingFragment in fragmentManager.Fragments)
         {
-            if (existingFragment != null && !ReferenceEquals(existingFragment, mvxFragment))
+            if (existingFragment != null && !ReferenceEquals(existingFragment, mvxFragment) && existingFragment.Id == attribute.FragmentContentId)
             {
                 transaction.Hide(existingFragment);
             }

@@ -61,6 +61,7 @@ public class PresentationTests
         Assert.True(await Navigation.Navigate<BikeViewModel>());
         Assert.True(await Navigation.Navigate<WheelViewModel>());
         Assert.Equal(GarageFragment.TabContentId, home.SupportFragmentManager.Fragments.OfType<BikeFragment>().Single().ContainerId);
+        Assert.False(garage.IsHidden);
         Assert.True(await Navigation.ChangePresentation(new MvxPagePresentationHint(typeof(WheelViewModel))));
         Assert.Equal(1, garage.View.FindViewById<ZaldeniaBottomNavigationView>(GarageFragment.TabBarId).SelectedItemId);
 
