@@ -125,6 +125,7 @@ namespace AndroidX.Fragment.App
         public Bundle Arguments { get; set; }
         public string Tag { get; internal set; }
         public int ContainerId { get; internal set; }
+        public int Id => ContainerId;
         public bool IsAdded { get; internal set; }
         public bool IsHidden { get; internal set; }
         public bool IsResumed => State == Resumed;
@@ -318,7 +319,7 @@ namespace AndroidX.Fragment.App
             });
         }
 
-        public FragmentTransaction Remove(Fragment fragment) =>
+        public FragmentTransaction Remove(Fragment fragment) => fragment == null ? throw new Java.Lang.NullPointerException("Attempt to read from field 'mFragmentManager' on a null object reference") :
             Op(() => _manager.Remove(fragment), () => _manager.Add(fragment, fragment.ContainerId, fragment.Tag));
 
         public FragmentTransaction Hide(Fragment fragment) => Op(() => _manager.SetHidden(fragment, true), () => _manager.SetHidden(fragment, false));

@@ -69,6 +69,7 @@ public static class MediaFileUtils
             if (mediaFile != null)
             {
                 byte[] _bytes = null;
+                await using (mediaFile.FileStream)
                 await using (MemoryStream ms = new())
                 {
                     await mediaFile.FileStream.CopyToAsync(ms);
@@ -198,7 +199,7 @@ public class MediaFile
 
 public class ExifData
 {
-    public DateTime DateTime { get; set; }
+    public DateTime? DateTime { get; set; }
 
     public Location Location { get; set; }
 }

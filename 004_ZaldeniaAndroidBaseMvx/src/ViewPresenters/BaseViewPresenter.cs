@@ -64,6 +64,13 @@ public class BaseViewPresenter(IEnumerable<Assembly> androidViewAssemblies) : Mv
 
         FrameLayout? containerView = null;
         IZaldeniaBottomNavigationView? zaldeniaBottomNavigationView = null;
+        if (attribute.FragmentHostViewType != null)
+        {
+            var hostView = GetFragmentByViewType(attribute.FragmentHostViewType)?.View;
+            containerView = hostView?.FindViewById<FrameLayout>(attribute.FragmentContentId);
+            zaldeniaBottomNavigationView = hostView?.FindViewById<Google.Android.Material.BottomNavigation.BottomNavigationView>(attribute.BottomNavigationViewId) as IZaldeniaBottomNavigationView;
+        }
+
         if (attribute.ActivityHostViewModelType != null)
         {
             var currentActivityType = GetCurrentActivityViewModelType();
@@ -196,7 +203,7 @@ public class BaseViewPresenter(IEnumerable<Assembly> androidViewAssemblies) : Mv
         OnFragmentChanging(transaction, mvxFragment, attribute, request);
         foreach (var existingFragment in fragmentManager.Fragments)
         {
-            if (existingFragment != null && !ReferenceEquals(existingFragment, mvxFragment))
+            if (existingFragment != null && !ReferenceEquals(existingFragment, mvxFragment) && existingFragment.Id == attribute.FragmentContentId)
             {
                 transaction.Hide(existingFragment);
             }
@@ -238,6 +245,12 @@ public class BaseViewPresenter(IEnumerable<Assembly> androidViewAssemblies) : Mv
         if (GetPresentationAttribute(request) is not ZaldeniaBottomNavigationPresentationAttribute attribute)
         {
             return false;
+        }
+
+        if (attribute.FragmentHostViewType != null && GetFragmentByViewType(attribute.FragmentHostViewType)?.View?.FindViewById<Google.Android.Material.BottomNavigation.BottomNavigationView>(attribute.BottomNavigationViewId) is IZaldeniaBottomNavigationView hostedView)
+        {
+            hostedView.PerformChangePresentation(hint.ViewModel);
+            return true;
         }
 
         if (attribute.ActivityHostViewModelType != null)
@@ -376,7 +389,10 @@ public class BaseViewPresenter(IEnumerable<Assembly> androidViewAssemblies) : Mv
                 var fragment = fragmentManager.FindFragmentByTag(fragmentInfo.Tag);
 
                 adapter.FragmentsInfo.Remove(fragmentInfo);
-                transaction.Remove(fragment!);
+                if (fragment != null)
+                {
+                    transaction.Remove(fragment);
+                }
                 transaction.CommitAllowingStateLoss();
 
                 adapter.NotifyDataSetChanged();

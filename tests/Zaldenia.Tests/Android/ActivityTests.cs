@@ -96,11 +96,18 @@ public class ActivityTests
         var camera = device.SystemIntents.Last();
         Assert.Equal((MediaStore.ActionImageCapture, 1), (camera.Action, camera.GetIntExtra("android.intent.extras.CAMERA_FACING", 0)));
         var output = (Uri)camera.GetParcelableExtra(MediaStore.ExtraOutput);
-        File.WriteAllBytes(output.Path, photo);
+        byte[] shot = [0xFF, 0xD8, 0xFF, 0xD9];
+        File.WriteAllBytes(output.Path, shot);
         device.DeliverResult(Result.Ok);
 
-        Assert.Equal(photo, (await Wait.For(() => picked.ElementAtOrDefault(1))).Items.Single().Bytes);
+        var taken = (await Wait.For(() => picked.ElementAtOrDefault(1))).Items.Single();
+        Assert.Equal(shot, taken.Bytes);
+        Assert.InRange(taken.DateTime, DateTime.Now.AddMinutes(-1), DateTime.Now);
         Assert.False(File.Exists(output.Path));
+
+        home.IntentLauncher.Launch(new Intent(Intent.ActionOpenDocument));
+        device.DeliverResult(Result.Ok);
+        Assert.Equal(2, picked.Count);
     }
 
     [Fact]
@@ -128,7 +135,7 @@ public class ActivityTests
         Assert.Equal("https://talralin.example/rides", intents[1].Data.ToString());
         Assert.Equal("Join us\nhttps://talralin.example/r/7", Chosen(2).GetStringExtra(Intent.ExtraText));
         Assert.Equal((Intent.ActionDial, "tel:3130123"), (intents[3].Action, intents[3].Data.ToString()));
-        Assert.EndsWith("maps?q=Dorpsstraat 1, 3500 AA Utrecht", intents[4].Data.ToString());
+        Assert.EndsWith("maps?q=Dorpsstraat%201%2C%203500%20AA%20Utrecht", intents[4].Data.ToString());
         Assert.Equal(pdf, File.ReadAllBytes(Chosen(5).Data.Path));
         Assert.Equal((Intent.ActionInsert, "Ride"), (intents[6].Action, intents[6].GetStringExtra("title")));
         Assert.Equal("com.strava", intents[7].GetStringExtra("package"));
