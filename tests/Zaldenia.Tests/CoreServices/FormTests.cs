@@ -5,6 +5,7 @@ using Zaldenia.Core.BL.Sections;
 using Zaldenia.Core.BL.Sections.Contracts;
 using Zaldenia.Core.BL.Sections.Extensions;
 using Zaldenia.Core.Commands;
+using Zaldenia.Core.Interactions;
 using Zaldenia.Core.ViewModels;
 using Xunit;
 
@@ -53,6 +54,26 @@ public class RideFormViewModel : ViewModel
     private Task<IEnumerable<string>> FetchClubs() => Task.FromResult<IEnumerable<string>>(["Talralin", "Velo"]);
     private void JoinsTapped(object parameter) => Tapped = parameter;
     private bool NotesValidation(MultiLineSectionItem item, string value) => item.NumberOfLines == 4 && (value?.Length ?? 0) <= 10;
+}
+
+public class RideNoteForm
+{
+    [SectionItem(SectionItemType.Input)]
+    public int? Distance { get; set; }
+
+    [SectionItem(SectionItemType.Input)]
+    public string Note { get; set; }
+
+    [SectionItem(SectionItemType.Dropdown)]
+    public string Club { get; set; }
+
+    private bool NoteValidation(BaseSectionItem item, string value) => value != "rain";
+
+    private async Task<IEnumerable<string>> FetchClubs()
+    {
+        await Task.Delay(10);
+        return await MainThread.InvokeOnMainThreadAsync(() => new[] { "Talralin" });
+    }
 }
 
 public class FormTests
@@ -114,5 +135,37 @@ public class FormTests
         Assert.False(notes.Validate());
         name.Value = " ";
         Assert.False(name.Validate());
+    }
+
+    [Fact]
+    public async Task A_rule_that_takes_the_plain_item_checks_its_value()
+    {
+        await TestSetup.Start();
+        var note = Item<InputSectionItem>(new RideNoteForm().ToSection(), 1);
+
+        note.Value = "rain";
+        Assert.False(note.Validate());
+    }
+
+    [Fact]
+    public async Task A_value_that_does_not_fit_its_property_fails_the_save()
+    {
+        await TestSetup.Start();
+        var form = new RideNoteForm();
+        var section = form.ToSection();
+
+        Item<InputSectionItem>(section, 0).Value = "80";
+        Assert.Throws<ArgumentException>(() => section.Save());
+        Assert.Null(form.Distance);
+    }
+
+    [Fact]
+    public async Task A_form_built_on_the_main_thread_gets_the_list_its_fetch_finishes_there()
+    {
+        await TestSetup.Start();
+        var section = await MainThread.InvokeOnMainThreadAsync(() => new RideNoteForm().ToSection()).WaitAsync(TimeSpan.FromSeconds(5));
+
+        var club = Item<SelectSectionItem<string>>(section, 2);
+        Assert.Equal(["Talralin"], await Wait.For(() => club.ListItems));
     }
 }

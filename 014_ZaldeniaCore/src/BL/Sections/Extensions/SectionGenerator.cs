@@ -147,9 +147,11 @@ namespace Zaldenia.Core.BL.Sections.Extensions
 
         private static void SetListData<T>(SelectSectionItem<T> sectionItem, Task FetchTask)
         {
-            FetchTask.Wait();
-            var res = FetchTask.GetType().GetProperty("Result").GetValue(FetchTask) as IEnumerable;
-            sectionItem.ListItems = res.OfType<T>().ToArray();
+            FetchTask.ContinueWith(t =>
+            {
+                var res = FetchTask.GetType().GetProperty("Result").GetValue(FetchTask) as IEnumerable;
+                sectionItem.ListItems = res.OfType<T>().ToArray();
+            }, TaskContinuationOptions.OnlyOnRanToCompletion | TaskContinuationOptions.ExecuteSynchronously);
         }
 
         private static void SetExtensionData(BaseSectionItem sectionItem, SectionItemAttribute globalAttribute,
@@ -218,6 +220,7 @@ namespace Zaldenia.Core.BL.Sections.Extensions
                 catch (Exception ex)
                 {
                     Debug.WriteLine($"Could not save property {prop.Name}:\n{ex}");
+                    throw;
                 }
             };
         }
@@ -231,7 +234,7 @@ namespace Zaldenia.Core.BL.Sections.Extensions
 
             var validationMethod = methods.FirstOrDefault(m =>
                 m.Name == prop.Name + "Validation" && m.GetParameters().Length == 2 &&
-                m.GetParameters().Any(i => i.ParameterType.IsSubclassOf(typeof(BaseSectionItem))));
+                m.GetParameters().Any(i => typeof(BaseSectionItem).IsAssignableFrom(i.ParameterType)));
             if (validationMethod == null)
             {
                 return null;
@@ -242,7 +245,7 @@ namespace Zaldenia.Core.BL.Sections.Extensions
                 var result = true;
                 if (validationMethod != null)
                 {
-                    result = (bool)validationMethod.Invoke(data, validationMethod.GetParameters().Select(i => i.ParameterType.IsSubclassOf(typeof(BaseSectionItem)) ? si : si.GetValue()).ToArray());
+                    result = (bool)validationMethod.Invoke(data, validationMethod.GetParameters().Select(i => typeof(BaseSectionItem).IsAssignableFrom(i.ParameterType) ? si : si.GetValue()).ToArray());
                 }
 
                 return result;
