@@ -12,7 +12,7 @@ namespace Zaldenia.Core.Attributes
         public SectionItemAttribute(Zaldenia.Core.SectionItemType type, params string[] extensionData)
         {
             this.Type = type;
-            this.ExtensionData = extensionData?.ToDictionary(s => s.Split(':').First(), s => s.Split(':').Last()) ?? new Dictionary<string, string>();
+            this.ExtensionData = extensionData?.ToDictionary(s => s.Split(':', 2).First(), s => s.Split(':', 2).Last()) ?? new Dictionary<string, string>();
         }
         public int Index { get; set; }
         public Zaldenia.Core.SectionItemType Type { get; }

@@ -61,7 +61,7 @@ namespace Zaldenia.Core.Base.Attributes
         public SectionItemAttribute(SectionItemType type, params string[] extensionData)
         {
             Type = type;
-            ExtensionData = extensionData?.ToDictionary(s => s.Split(':').First(), s => s.Split(':').Last()) ?? new Dictionary<string, string>();
+            ExtensionData = extensionData?.ToDictionary(s => s.Split(':', 2).First(), s => s.Split(':', 2).Last()) ?? new Dictionary<string, string>();
         }
     }
 

@@ -20,7 +20,7 @@ namespace Zaldenia.Core.Base.Services
             {
                 var TranslateType = GetAllTypes().FirstOrDefault(i => i.ImplementedInterfaces.Any(q => q == typeof(ITranslation)))?.AsType();
 
-                var field = typeof(TranslationController<>).MakeGenericType(TranslateType).GetTypeInfo().DeclaredFields.FirstOrDefault(i => i.IsStatic && i.Name == "Instance");
+                var field = TranslateType == null ? null : typeof(TranslationController<>).MakeGenericType(TranslateType).GetTypeInfo().DeclaredFields.FirstOrDefault(i => i.IsStatic && i.Name == "Instance");
 
                 Controller = field?.GetValue(null) as ITranslationController;
                 if (TranslateType == null)

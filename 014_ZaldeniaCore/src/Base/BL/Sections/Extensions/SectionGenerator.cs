@@ -90,13 +90,13 @@ namespace Zaldenia.Core.Base.BL.Sections.Extensions
             sectionItem.Title = attribute.Title?.Translate() ?? GetTranslate(TranslateType.Title, data, prop) ?? prop.Name;
             sectionItem.ErrorText = attribute.ErrorText?.Translate() ?? GetTranslate(TranslateType.Error_Text, data, prop) ?? prop.Name;
 
-            sectionItem.AutoValidate = globalAttribute?.AutoValidate ?? attribute?.AutoValidate ?? false;
-            sectionItem.AutoValidateAfter = globalAttribute?.AutoValidateAfter ?? attribute?.AutoValidateAfter ?? TimeSpan.Zero;
-            sectionItem.Inverted = globalAttribute?.Inverted ?? attribute?.Inverted ?? false;
+            sectionItem.AutoValidate = attribute?.AutoValidate ?? globalAttribute?.AutoValidate ?? false;
+            sectionItem.AutoValidateAfter = attribute?.AutoValidateAfter ?? globalAttribute?.AutoValidateAfter ?? TimeSpan.Zero;
+            sectionItem.Inverted = attribute?.Inverted ?? globalAttribute?.Inverted ?? false;
 
             sectionItem.Id = (data as IListItem)?.Id;
-            sectionItem.IsRequired = globalAttribute?.IsRequired ?? attribute?.IsRequired ?? false;
-            sectionItem.IsEnabled = globalAttribute?.IsEnabled ?? attribute?.IsEnabled ?? false;
+            sectionItem.IsRequired = attribute?.IsRequired ?? globalAttribute?.IsRequired ?? false;
+            sectionItem.IsEnabled = attribute?.IsEnabled ?? globalAttribute?.IsEnabled ?? false;
             sectionItem.Placeholder = attribute.Placeholder?.Translate() ?? GetTranslate(TranslateType.Placeholder, data, prop) ?? prop.Name;
 
             sectionItem.ValidateFunction = GetValidateFunction(data, prop);
@@ -167,11 +167,12 @@ namespace Zaldenia.Core.Base.BL.Sections.Extensions
         /// <param name="FetchTask">task to fetch data from the server</param>
         private static void SetListData<T>(SelectSectionItem<T> sectionItem, Task FetchTask)
         {
-            FetchTask.Wait();
+            FetchTask.ContinueWith(t =>
+            {
+                var data = FetchTask.GetType().GetProperty("Result").GetValue(FetchTask) as IEnumerable;
 
-            var data = FetchTask.GetType().GetProperty("Result").GetValue(FetchTask) as IEnumerable;
-
-            sectionItem.ListItems = data.OfType<T>().ToArray();
+                sectionItem.ListItems = data.OfType<T>().ToArray();
+            }, TaskContinuationOptions.OnlyOnRanToCompletion | TaskContinuationOptions.ExecuteSynchronously);
         }
 
         /// <summary>
@@ -235,6 +236,7 @@ namespace Zaldenia.Core.Base.BL.Sections.Extensions
                 catch (Exception e)
                 {
                     Debug.WriteLine($"Could not save property {prop.Name}:\n{e}");
+                    throw;
                 }
             };
         }
@@ -255,14 +257,14 @@ namespace Zaldenia.Core.Base.BL.Sections.Extensions
                 Methods.FirstOrDefault(m =>
                                            m.Name == prop.Name + "Validation" &&
                                            m.GetParameters().Length == 2 &&
-                                           m.GetParameters().Any(i => i.ParameterType.IsSubclassOf(typeof(BaseSectionItem))));
+                                           m.GetParameters().Any(i => typeof(BaseSectionItem).IsAssignableFrom(i.ParameterType)));
 
             return si =>
             {
                 var response = true;
                 //only if there is specific validation method
                 if (validationMethod != null)
-                    response = (bool)validationMethod.Invoke(data, Array.Empty<object>());
+                    response = (bool)validationMethod.Invoke(data, validationMethod.GetParameters().Select(i => typeof(BaseSectionItem).IsAssignableFrom(i.ParameterType) ? si : si.GetValue()).ToArray());
 
                 return response;
             };
