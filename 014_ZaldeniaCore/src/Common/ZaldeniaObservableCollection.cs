@@ -29,6 +29,7 @@ namespace Zaldenia.Core.Common
                 var rangeList = range?.ToList();
                 if (rangeList == null || !rangeList.Any()) return;
                 var startIndex = rangeList.Select(IndexOf).Min();
+                var isRange = startIndex >= 0 && rangeList.Select(IndexOf).OrderBy(i => i).SequenceEqual(Enumerable.Range(startIndex, rangeList.Count));
 
                 foreach (var i in rangeList)
                 {
@@ -37,7 +38,7 @@ namespace Zaldenia.Core.Common
 
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
                 OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, rangeList, startIndex));
+                OnCollectionChanged(isRange ? new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, rangeList, startIndex) : new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             });
         }
 

@@ -199,6 +199,7 @@ namespace Zaldenia.Core.Controllers
                 if(clearOldItems)
                 {
                     this.Database?.ClearTable<T>();
+                    this.Translations = new Dictionary<String, T>();
                 }
 
                 if (this.Translations == null)
@@ -208,6 +209,7 @@ namespace Zaldenia.Core.Controllers
 
                 if (!this.Translations.Any())
                 {
+                    this.Translations = translates.DistinctBy(i => i.Key + i.LanguageCode).ToDictionary(i => i.Key + i.LanguageCode, i => i);
                     this.Database?.SaveItems(translates);
                     this.Init();
                 }

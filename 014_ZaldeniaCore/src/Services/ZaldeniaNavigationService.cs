@@ -352,8 +352,8 @@ namespace Zaldenia.Core.Services
             {
                 var config = ZaldeniaCore.HasConfiguration ? ZaldeniaCore.Configuration : null;
 
-                if (viewModelType.GetCustomAttributes().Any(i => i is TabViewModelAttribute ||
-                                                                (i is DialogAttribute && config?.DialogsShouldWaitForDialog != true)))
+                if (viewModelType?.GetCustomAttributes().Any(i => i is TabViewModelAttribute ||
+                                                                (i is DialogAttribute && config?.DialogsShouldWaitForDialog != true)) == true)
                     return;
 
                 var query = Stack.Where(i => i.GetType().GetCustomAttribute<DialogAttribute>() != null);
@@ -529,7 +529,7 @@ namespace Zaldenia.Core.Services
                         await ClearTabStack(attribute);
                 }
             }
-            return false;
+            return true;
         }
 
 #pragma warning disable CA1068

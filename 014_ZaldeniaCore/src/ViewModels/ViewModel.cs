@@ -118,6 +118,8 @@ namespace Zaldenia.Core.ViewModels
 
             LoadTask = CreateLoadTask().ContinueWith(t =>
                                                      {
+                                                         if (t.IsFaulted)
+                                                             Modules.AppCenter?.TrackError(t.Exception, new Dictionary<string, string>() { { "VmName",  GetType().Name} });
                                                          var svm = this as ISectionViewModel;
                                                          if (svm?.SectionsLoadPosition == SectionsLoadPosition.WithLoadTaskTermination)
                                                          {
@@ -125,7 +127,7 @@ namespace Zaldenia.Core.ViewModels
                                                          }
                                                          RaisePropertyChanged(() => LoadTask);
                                                          IsLoaded = true;
-                                                         return true;
+                                                         return !t.IsFaulted;
                                                      });
         }
 

@@ -17,6 +17,11 @@ public class ParameterViewModel : ViewModel<string>
     public override void Prepare(string parameter) => Parameter = parameter;
 }
 
+public class FailingLoadViewModel : ViewModel
+{
+    protected override Task Load() => throw new InvalidOperationException("rides not loaded");
+}
+
 public class AppStartTests
 {
     [Fact]
@@ -97,5 +102,46 @@ public class AppStartTests
         Assert.Equal(("Title", "Body"), (dialog.Title, dialog.Body));
         dialog.Commands.Single().Execute();
         Assert.True(ran);
+    }
+
+    [Fact]
+    public async Task A_failed_load_is_reported_and_the_load_task_says_so()
+    {
+        await TestSetup.Start(typeof(RecordingAppCenter));
+        var navigation = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
+
+        Assert.True(await navigation.Navigate<FailingLoadViewModel>());
+
+        Assert.False(await navigation.GetViewModel<FailingLoadViewModel>().LoadTask);
+        Assert.Equal("rides not loaded", Modules.GetModule<RecordingAppCenter>().Errors.Last().GetBaseException().Message);
+    }
+
+    [Fact]
+    public async Task Closing_down_to_a_page_closes_those_above_it_and_says_so()
+    {
+        await TestSetup.Start();
+        var navigation = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
+        await navigation.Navigate<PageViewModel>();
+        await navigation.Navigate<ParameterViewModel, string>("ride-7");
+
+        Assert.True(await navigation.Close<PageViewModel>());
+        Assert.Null(navigation.GetViewModel<ParameterViewModel>());
+        Assert.NotNull(navigation.GetViewModel<PageViewModel>());
+    }
+
+    [Fact]
+    public async Task Navigating_by_path_waits_until_the_open_dialog_is_closed()
+    {
+        var setup = await TestSetup.Start();
+        var navigation = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
+        Mvx.IoCProvider.Resolve<IDialogService>().RaiseDialog("Title", "Body");
+        var dialog = await Wait.For(() => setup.Presenter.Shown.OfType<DialogViewModel>().FirstOrDefault());
+
+        var navigating = navigation.Navigate("rides/7");
+        await Task.Delay(300);
+        Assert.False(navigating.IsCompleted);
+
+        await navigation.Close(dialog);
+        await navigating.WaitAsync(TimeSpan.FromSeconds(5));
     }
 }

@@ -214,4 +214,23 @@ public class ControllerTests
         Assert.Equal(3, Modules.Database.GetItems<Translation>().Count());
         Assert.Equal("Hallo", "Common_Hello".Translate());
     }
+
+    [Fact]
+    public async Task Translations_that_replace_the_old_ones_are_saved_and_used()
+    {
+        await TestSetup.Start(typeof(FileBase));
+        var controller = TranslationController<Translation>.Instance;
+        var old = controller.GetTranslations();
+        try
+        {
+            await controller.LoadLocalTranslations([new Translation { Key = "Ride_Start", LanguageCode = "nl", Value = "Vertrek" }], true);
+
+            Assert.Equal("Vertrek", Assert.Single(Modules.Database.GetItems<Translation>()).Value);
+            Assert.Equal("Vertrek", "Ride_Start".Translate());
+        }
+        finally
+        {
+            await controller.LoadLocalTranslations(old, true);
+        }
+    }
 }

@@ -45,4 +45,21 @@ public class PagedListTests
                      changes.Select(c => c.Action));
         Assert.Equal((1, 1, 0), (changes[0].NewStartingIndex, changes[1].OldStartingIndex, changes[3].NewStartingIndex));
     }
+
+    [Fact]
+    public async Task Removing_items_apart_or_not_in_the_list_leaves_a_listener_with_the_same_list()
+    {
+        var list = new ZaldeniaObservableCollection<string>(["a", "b", "c", "d"]);
+        var seen = list.ToList();
+        list.CollectionChanged += (s, e) =>
+        {
+            if (e.Action == NotifyCollectionChangedAction.Reset) seen = list.ToList();
+            else seen.RemoveRange(e.OldStartingIndex, e.OldItems.Count);
+        };
+
+        await list.RemoveRange(["a", "c"]);
+        Assert.Equal(new[] { "b", "d" }, seen);
+        await list.RemoveRange(["x"]);
+        Assert.Equal(new[] { "b", "d" }, seen);
+    }
 }
