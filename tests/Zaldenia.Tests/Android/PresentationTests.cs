@@ -49,6 +49,18 @@ public class PresentationTests
     }
 
     [Fact]
+    public async Task Closing_down_to_the_home_finishes_the_activities_above_it_and_says_so()
+    {
+        var (device, home) = await AndroidDevice.Start<TestAndroidApplication>();
+        Assert.True(await Navigation.Navigate<DetailViewModel>());
+        Assert.True(await Navigation.Navigate<RideViewModel>());
+
+        Assert.True(await Navigation.Close<HomeViewModel>());
+        Assert.Same(home, device.Current);
+        Assert.Null(Navigation.GetViewModel<DetailViewModel>());
+    }
+
+    [Fact]
     public async Task Clearing_the_stack_starts_the_next_activity_in_a_new_task()
     {
         var (device, home) = await AndroidDevice.Start<TestAndroidApplication>();

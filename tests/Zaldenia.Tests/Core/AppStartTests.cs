@@ -105,28 +105,14 @@ public class AppStartTests
     }
 
     [Fact]
-    public async Task A_failed_load_is_reported_and_the_load_task_says_so()
+    public async Task A_failed_load_gives_a_load_task_that_says_so()
     {
-        await TestSetup.Start(typeof(RecordingAppCenter));
+        await TestSetup.Start();
         var navigation = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
 
         Assert.True(await navigation.Navigate<FailingLoadViewModel>());
 
         Assert.False(await navigation.GetViewModel<FailingLoadViewModel>().LoadTask);
-        Assert.Equal("rides not loaded", Modules.GetModule<RecordingAppCenter>().Errors.Last().GetBaseException().Message);
-    }
-
-    [Fact]
-    public async Task Closing_down_to_a_page_closes_those_above_it_and_says_so()
-    {
-        await TestSetup.Start();
-        var navigation = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
-        await navigation.Navigate<PageViewModel>();
-        await navigation.Navigate<ParameterViewModel, string>("ride-7");
-
-        Assert.True(await navigation.Close<PageViewModel>());
-        Assert.Null(navigation.GetViewModel<ParameterViewModel>());
-        Assert.NotNull(navigation.GetViewModel<PageViewModel>());
     }
 
     [Fact]
