@@ -28,6 +28,11 @@ public class ClubCms : BaseCmsModule<ClubCmsConfigurationAttribute>
     public override Task DoSyncCms() => Task.CompletedTask;
 }
 
+public class FailingLoadViewModel : ViewModel
+{
+    protected override Task Load() => throw new InvalidOperationException("rides not loaded");
+}
+
 public class AppStartTests
 {
     [Fact]
@@ -116,5 +121,32 @@ public class AppStartTests
         Assert.Equal(("Title", "Body"), (dialog.Title, dialog.Body));
         dialog.Commands.Single().Execute();
         Assert.True(ran);
+    }
+
+    [Fact]
+    public async Task A_failed_load_gives_a_load_task_that_says_so()
+    {
+        await TestSetup.Start();
+        var navigation = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
+
+        Assert.True(await navigation.Navigate<FailingLoadViewModel>());
+
+        Assert.False(await navigation.GetViewModel<FailingLoadViewModel>().LoadTask);
+    }
+
+    [Fact]
+    public async Task Navigating_by_path_waits_until_the_open_dialog_is_closed()
+    {
+        var setup = await TestSetup.Start();
+        var navigation = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
+        Mvx.IoCProvider.Resolve<IDialogService>().RaiseDialog("Title", "Body");
+        var dialog = await Wait.For(() => setup.Presenter.Shown.OfType<DialogViewModel>().FirstOrDefault());
+
+        var navigating = navigation.Navigate("rides/7");
+        await Task.Delay(300);
+        Assert.False(navigating.IsCompleted);
+
+        await navigation.Close(dialog);
+        await navigating.WaitAsync(TimeSpan.FromSeconds(5));
     }
 }
