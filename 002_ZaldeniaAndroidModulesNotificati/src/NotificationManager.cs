@@ -58,7 +58,7 @@ namespace Zaldenia.Android.Modules.Notifications
         //Default Channel
         private static void CreateDefaultChannel(Context context, INotificationChannel channel)
         {
-            if ((int)global::Android.OS.Build.VERSION.SdkInt < 26)
+            if (global::Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 return;
             }

@@ -88,7 +88,7 @@ namespace Zaldenia.Android.Modules.Notifications.Services
                     intent.PutExtra(Common.Constants.NotificationPayload, NotificationDataUtils.SetData(notification));
                 }
                 var pendingIntentFlags = notification.PendingIntentFlags;
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 31)
+                if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.S)
                 {
                     pendingIntentFlags |= PendingIntentFlags.Immutable;
                 }

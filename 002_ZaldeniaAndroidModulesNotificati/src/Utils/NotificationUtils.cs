@@ -20,7 +20,7 @@ namespace Zaldenia.Android.Modules.Notifications.Utils
         
         public static void OpenNotificationSettings(Context context)
         {
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 26)
+            if (global::Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 var intent = new Intent(Settings.ActionAppNotificationSettings);
                 intent.PutExtra(Settings.ExtraAppPackage, context.PackageName);
@@ -46,7 +46,7 @@ namespace Zaldenia.Android.Modules.Notifications.Utils
 
         public static bool ChannelEnabled(Context context, string channelId)
         {
-            if ((int)global::Android.OS.Build.VERSION.SdkInt < 26)
+            if (global::Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 return true;
             }
