@@ -66,15 +66,15 @@ namespace Zaldenia.Android.Lists.Mvx.Helpers;
 
             var containsClass = _mapping.Keys.FirstOrDefault(i => i.DataType == forItemObject.GetType());
             if (containsClass != null)
-                return (int)_mapping.FirstOrDefault(i => i.Key == containsClass).Value;
+                return _mapping.FirstOrDefault(i => i.Key == containsClass).Value;
 			
             var containsSubClass = _mapping.Keys.FirstOrDefault(i => forItemObject.GetType().IsSubclassOf(i.DataType));
             if (containsSubClass != null)
-                return (int)_mapping.FirstOrDefault(i => i.Key == containsSubClass).Value;
+                return _mapping.FirstOrDefault(i => i.Key == containsSubClass).Value;
 			
             var containsInterface = _mapping.Keys.FirstOrDefault(i => forItemObject.GetType().GetInterfaces().Contains(i.DataType));
             if (containsInterface != null)
-                return (int)_mapping.FirstOrDefault(i => i.Key == containsInterface).Value;
+                return _mapping.FirstOrDefault(i => i.Key == containsInterface).Value;
 
             throw new NotImplementedException("BaseTemplateSelector : Cannot find view for object typ '" + forItemObject.GetType().FullName + "'");
         }
