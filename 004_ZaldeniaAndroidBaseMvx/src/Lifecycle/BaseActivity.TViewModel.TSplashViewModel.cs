@@ -7,9 +7,9 @@ using MvvmCross;
 
 namespace Zaldenia.Android.Base.Mvx.Lifecycle;
 
-public abstract class BaseActivity<TViewModel, SViewModel> : BaseActivity<TViewModel>, IBaseActivity
+public abstract class BaseActivity<TViewModel, TSplashViewModel> : BaseActivity<TViewModel>, IBaseActivity
     where TViewModel : ViewModel
-    where SViewModel : ViewModel, ISplashViewModel
+    where TSplashViewModel : ViewModel, ISplashViewModel
 {
     private const string ActivityId = "ID";
 
@@ -22,7 +22,7 @@ public abstract class BaseActivity<TViewModel, SViewModel> : BaseActivity<TViewM
         var navigationService = MvvmCross.Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
         
         navigationService.ClearStackAndContinueWith(() => 
-            navigationService.Navigate<SViewModel>());
+            navigationService.Navigate<TSplashViewModel>());
     }
 
     protected override void OnSaveInstanceState(Bundle outState)
