@@ -129,8 +129,8 @@ namespace Zaldenia.Android.Base.Mvx.Utils
             calendarEvent.AddFlags(ActivityFlags.NewTask | ActivityFlags.NewDocument);
             calendarEvent.SetData(CalendarContract.Events.ContentUri);
 
-            long startTime = GetMilisecFromEpoch(request.StartDate);
-            long endTime = GetMilisecFromEpoch(request.EndDate);
+            long startTime = GetMillisecFromEpoch(request.StartDate);
+            long endTime = GetMillisecFromEpoch(request.EndDate);
 
             calendarEvent.PutExtra("beginTime", startTime);
             calendarEvent.PutExtra("endTime", endTime);
@@ -153,7 +153,7 @@ namespace Zaldenia.Android.Base.Mvx.Utils
             }
         }
 
-        private static long GetMilisecFromEpoch(DateTime date)
+        private static long GetMillisecFromEpoch(DateTime date)
         {
             return (long)(date.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
         }
@@ -165,8 +165,8 @@ namespace Zaldenia.Android.Base.Mvx.Utils
 
         public static void Camera(Context context, bool useFront)
         {
-            var CheckPermissionsTask = global::AndroidX.Core.Content.ContextCompat.CheckSelfPermission(context, global::Android.Manifest.Permission.Camera);
-            if ((Permission.Granted != CheckPermissionsTask))
+            var cameraPermission = global::AndroidX.Core.Content.ContextCompat.CheckSelfPermission(context, global::Android.Manifest.Permission.Camera);
+            if (Permission.Granted != cameraPermission)
             {
                 return;
             }

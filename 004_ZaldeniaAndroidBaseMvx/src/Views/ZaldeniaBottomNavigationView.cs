@@ -29,11 +29,11 @@ public class ZaldeniaBottomNavigationView : BottomNavigationView, IZaldeniaBotto
     public bool DidRegisterViewModelType(Type viewModelType, ZaldeniaBottomNavigationPresentationAttribute attribute) =>
         _tabs.Any(t => t.Info.ViewModelType == viewModelType && t.Info.Tag == attribute.Tag);
 
-    public void RegisterViewModelType(MvxViewModelRequest viewModelType, ZaldeniaBottomNavigationPresentationAttribute attribute)
+    public void RegisterViewModelType(MvxViewModelRequest request, ZaldeniaBottomNavigationPresentationAttribute attribute)
     {
         var info = new BottomNavigationViewInfoParcelable
         {
-            ViewModelType = viewModelType.ViewModelType,
+            ViewModelType = request.ViewModelType,
             ViewType = attribute.ViewType,
             HostViewModelType = attribute.ActivityHostViewModelType,
             FragmentHostViewType = attribute.FragmentHostViewType,
@@ -43,8 +43,8 @@ public class ZaldeniaBottomNavigationView : BottomNavigationView, IZaldeniaBotto
             Tag = attribute.Tag,
             IsMenuItem = 1
         };
-        _tabs.Add((info, viewModelType));
-        var title = ((viewModelType as MvxViewModelInstanceRequest)?.ViewModelInstance as ViewModel)?.Title ?? viewModelType.ViewModelType.Name;
+        _tabs.Add((info, request));
+        var title = ((request as MvxViewModelInstanceRequest)?.ViewModelInstance as ViewModel)?.Title ?? request.ViewModelType.Name;
         Menu.Add(0, info.Index, info.Index, title);
 
         if (_tabs.Count == 1)

@@ -9,7 +9,7 @@ namespace Zaldenia.Android.Base.Mvx.Views.Contracts
 	public interface IZaldeniaBottomNavigationView
 	{
 		bool DidRegisterViewModelType(Type viewModelType, ZaldeniaBottomNavigationPresentationAttribute attribute);
-		void RegisterViewModelType(MvxViewModelRequest viewModelType, ZaldeniaBottomNavigationPresentationAttribute attribute);
+		void RegisterViewModelType(MvxViewModelRequest request, ZaldeniaBottomNavigationPresentationAttribute attribute);
 		void PopItemFromStack(IMvxViewModel model, ZaldeniaBottomNavigationPresentationAttribute attribute);
 		void PerformChangePresentation(Type viewModelType);
 	}
