@@ -61,7 +61,7 @@ public abstract class BaseDialogFragment<TViewModel> : MvxDialogFragment<TViewMo
 #pragma warning restore CA1416
             window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
             window.ClearFlags(WindowManagerFlags.DimBehind);
-            window.SetLayout(-1, -1);
+            window.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 
             var displayRectangle = new Rect();
             window.DecorView?.GetWindowVisibleDisplayFrame(displayRectangle);
@@ -72,8 +72,8 @@ public abstract class BaseDialogFragment<TViewModel> : MvxDialogFragment<TViewMo
 #pragma warning disable CA1416
                 attributes.Flags |= WindowManagerFlags.Fullscreen;
 #pragma warning restore CA1416
-                attributes.Width = -1;
-                attributes.Height = -1;
+                attributes.Width = ViewGroup.LayoutParams.MatchParent;
+                attributes.Height = ViewGroup.LayoutParams.MatchParent;
                 attributes.VerticalMargin = 0;
                 attributes.HorizontalMargin = 0;
                 window.Attributes = attributes;
@@ -87,7 +87,7 @@ public abstract class BaseDialogFragment<TViewModel> : MvxDialogFragment<TViewMo
         
         _view = new RelativeLayout(_context)
         {
-            LayoutParameters = new ViewGroup.LayoutParams(-1, -1)
+            LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent)
         };
 
         CreateView(_view);

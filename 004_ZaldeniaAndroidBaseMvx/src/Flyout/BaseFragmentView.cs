@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using Zaldenia.Android.Base.Mvx.Common;
 using Zaldenia.Android.Base.Mvx.Extensions;
 using Zaldenia.Android.Utils;
 using MvvmCross.Converters;
@@ -35,36 +36,36 @@ public class BaseFragmentView : LinearLayout, View.IOnTouchListener
 
         var root = new FrameLayout(context)
         {
-            LayoutParameters = new LayoutParams(-1, -1)
+            LayoutParameters = new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent)
         };
 
         _left = new AndroidX.Fragment.App.FragmentContainerView(context)
         {
-            LayoutParameters = new LayoutParams(-1, -1), 
-            Id = "flyout_left_view".Id()
+            LayoutParameters = new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent), 
+            Id = Constants.FLYOUT_LEFT_VIEW.Id()
         };
 
         _main = new AndroidX.Fragment.App.FragmentContainerView(context)
         {
-            LayoutParameters = new LayoutParams(-1, -1), 
-            Id = "flyout_main_view".Id()
+            LayoutParameters = new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent), 
+            Id = Constants.FLYOUT_MAIN_VIEW.Id()
         };
 
         _right = new AndroidX.Fragment.App.FragmentContainerView(context)
         {
-            LayoutParameters = new LayoutParams(-1, -1), 
-            Id = "flyout_right_view".Id()
+            LayoutParameters = new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent), 
+            Id = Constants.FLYOUT_RIGHT_VIEW.Id()
         };
 
         _flyoutLeftBackground = new View(context)
         {
-            LayoutParameters = new ViewGroup.LayoutParams(-1, -1),
+            LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent),
             Alpha = 0
         };
 
         _flyoutRightBackground = new View(context)
         {
-            LayoutParameters = new ViewGroup.LayoutParams(-1, -1),
+            LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent),
             Alpha = 0
         };
 

@@ -243,7 +243,7 @@ namespace Zaldenia.Android.Base.Mvx.Lifecycle
 
             if (type.HasFlag(PermissionType.WriteFiles))
             {
-                if ((int)Build.VERSION.SdkInt >= 33)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
                 {
                     AddPermission(Manifest.Permission.ReadMediaImages);
                 }
@@ -255,7 +255,7 @@ namespace Zaldenia.Android.Base.Mvx.Lifecycle
 
             if (type.HasFlag(PermissionType.ReadFiles))
             {
-                if ((int)Build.VERSION.SdkInt >= 33)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
                 {
                     AddPermission(Manifest.Permission.ReadMediaImages);
                 }

@@ -48,7 +48,7 @@ public abstract class BaseTabFragment<T> : BaseFragment<T>, ITabFragment, IMvxOv
         this.EnsureBindingContextIsSet();
         View = new LinearLayout(Context)
         {
-            LayoutParameters = new LinearLayout.LayoutParams(-1, -1),
+            LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent),
             Orientation = Orientation.Vertical
         };
 

@@ -92,7 +92,7 @@ public abstract class BottomNavigationTabFragment<TViewModel> : BaseFragment<TVi
 
         Container = new LinearLayout(Context)
         {
-            LayoutParameters = new LinearLayout.LayoutParams(-1, -1),
+            LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent),
             Orientation = Orientation.Vertical
         };
 

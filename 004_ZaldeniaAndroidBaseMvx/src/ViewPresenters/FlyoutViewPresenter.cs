@@ -39,17 +39,17 @@ public class FlyoutViewPresenter<TLeftAttribute, TMainAttribute, TRightAttribute
         };
         if (left != null)
         {
-            viewResId = Extensions.ResourceIdUtils.Id("flyout_left_view");
+            viewResId = ResourceIdUtils.Id(Constants.FLYOUT_LEFT_VIEW);
         }
 
         if (right != null)
         {
-            viewResId = Extensions.ResourceIdUtils.Id("flyout_right_view");
+            viewResId = ResourceIdUtils.Id(Constants.FLYOUT_RIGHT_VIEW);
         }
 
         if (main != null)
         {
-            viewResId = ResourceIdUtils.Id("flyout_main_view");
+            viewResId = ResourceIdUtils.Id(Constants.FLYOUT_MAIN_VIEW);
         }
 
         attribute.FragmentContentId = viewResId;
