@@ -103,7 +103,6 @@ public class BottomNavigationViewInfoParcelableCreator : Object, IParcelableCrea
 
     public Object[] NewArray(int size)
     {
-        Object[] arr = new BottomNavigationViewInfoParcelable[size];
-        return arr;
+        return new BottomNavigationViewInfoParcelable[size];
     }
 }

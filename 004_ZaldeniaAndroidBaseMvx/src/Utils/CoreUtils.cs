@@ -64,9 +64,8 @@ namespace Zaldenia.Android.Base.Mvx.Utils
                     || tabLayout == null)
                     return;
 
-                var vPager = viewPager;
-                if (vPager.Adapter == null)
-                    vPager.Adapter = createAdapterFunc(fragmentManager);
+                if (viewPager.Adapter == null)
+                    viewPager.Adapter = createAdapterFunc(fragmentManager);
 
                 tabLayout.SetupWithViewPager(viewPager);
                 viewPager.Adapter.NotifyDataSetChanged();
