@@ -69,7 +69,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
         return Task.CompletedTask;
     }
 
-    private void CheckItialization()
+    private void CheckInitialization()
     {
         if (!IsInitialized)
             throw new Exception("Run Initialize first");
@@ -77,7 +77,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
 
     public Task Add<T>(CacheEntry entry) where T : IResponse, new()
     {
-        CheckItialization();
+        CheckInitialization();
 
         // Since Add wants to return a task we use the continuewith method
 
@@ -111,7 +111,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
 
     public CacheEntry Get<T>(IInput input)
     {
-        CheckItialization();
+        CheckInitialization();
         var key = GetKey<T>(input);
         return Get<T>(key);
     }
@@ -133,7 +133,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
 
     protected CacheEntry Get<T>(string key)
     {
-        CheckItialization();
+        CheckInitialization();
         Clean();
         FileEntry file = GetFileEntry(key);
         if (file == null)
@@ -161,7 +161,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
 
     public Task Remove<T>(IInput input)
     {
-        CheckItialization();
+        CheckInitialization();
         var key = GetKey<T>(input);
         return Remove(key);
     }
@@ -186,7 +186,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
 
     public void Clean()
     {
-        CheckItialization();
+        CheckInitialization();
         if (DateTime.Now.Subtract(LastCleanedAt).TotalSeconds < 5)
             return;
         LastCleanedAt = DateTime.Now;
@@ -200,7 +200,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
 
     public void Clear()
     {
-        CheckItialization();
+        CheckInitialization();
         lock (Files)
             foreach (FileEntry file in Files.Select(i => i.Value).ToArray())
                 Remove(file);
@@ -208,7 +208,7 @@ public class QueryStorageService : BaseApiService, IQueryStorageService
 
     public void Clear<T>()
     {
-        CheckItialization();
+        CheckInitialization();
         string typeName = GetTypeName<T>();
         lock (Files)
             foreach (FileEntry file in Files.Where(i => i.Key.Contains(typeName)).Select(i => i.Value).ToArray())
