@@ -28,9 +28,9 @@ namespace Zaldenia.Core.Common
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <returns></returns>
-        public static string GetRedfinedTableNameByAttribute<T>()
+        public static string GetRedefinedTableNameByAttribute<T>()
         {
-            return GetRedfinedTableNameByAttribute(typeof(T));
+            return GetRedefinedTableNameByAttribute(typeof(T));
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Zaldenia.Core.Common
         /// </summary>
         /// <param name="type"></param>
         /// <returns></returns>
-        public static string GetRedfinedTableNameByAttribute(Type type)
+        public static string GetRedefinedTableNameByAttribute(Type type)
         {
             try
             {
