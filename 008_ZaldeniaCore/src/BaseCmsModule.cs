@@ -86,7 +86,7 @@ namespace Zaldenia.Core
         protected virtual void InternalDebug(string input)
         {
             if (!Modules.IsDebug) return;
-            (Configuration as BaseCmsConfigurationAttribute)?.LogOutput?.Invoke(input);
+            Configuration?.LogOutput?.Invoke(input);
             Modules.Debug?.WriteLine(DebugEntity.New($"[{this.GetType().Name}] {input}"));
         }
 
