@@ -35,14 +35,14 @@ namespace Zaldenia.Core.SignalR
             dependencyResolver.RegisterSingleton<ZaldeniaSignalR>(this);
 
             // subscribe to app life cycle events
-            if (Configuration.AttachLifeTalralinEvents)
+            if (Configuration.AttachLifeCycleEvents)
             {
                 AppControllerService.OnEnteredForeground += AppControllerService_OnEnteredForeground;
                 AppControllerService.OnEnteredrBackground += AppControllerService_OnEnteredrBackground;
             }
 
             // connect if enabled
-            if (Configuration.ConnnectAtStartup)
+            if (Configuration.ConnectAtStartup)
             {
                 await Connect();
             }
@@ -52,7 +52,7 @@ namespace Zaldenia.Core.SignalR
 
         public async Task<bool> TryUnload()
         {
-            if (Configuration.AttachLifeTalralinEvents)
+            if (Configuration.AttachLifeCycleEvents)
             {
                 AppControllerService.OnEnteredForeground -= AppControllerService_OnEnteredForeground;
                 AppControllerService.OnEnteredrBackground -= AppControllerService_OnEnteredrBackground;

@@ -8,9 +8,9 @@ namespace Zaldenia.Core.SignalR.Attributes
         public Type? SignalRServiceType { get; set; }
         public string HubUrl { get; set; }
 
-        public bool ConnnectAtStartup { get; set; }
+        public bool ConnectAtStartup { get; set; }
 
-        public bool AttachLifeTalralinEvents { get; set; }
+        public bool AttachLifeCycleEvents { get; set; }
         public int PingDelay { get; set; } = 6000;
 
         public SignalRConfigurationAttribute(string hubUrl)

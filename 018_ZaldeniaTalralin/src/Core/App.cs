@@ -24,7 +24,7 @@ namespace Zaldenia.Talralin.Core;
 
 /// <summary>Talralin: its modules, services and APIs, and the splash that loads the signed-in member and connects to the hub.</summary>
 [TalralinConfiguration]
-[TalralinSignalRConfiguration(AttachLifeTalralinEvents = true)]
+[TalralinSignalRConfiguration(AttachLifeCycleEvents = true)]
 [GraphQlConfiguration(JsonStyle = JsonStyle.CamelCase, IsCacheEnabled = false, AllowFileCache = false)]
 [FirebaseAnalyticsConfiguration]
 [TalralinAppcenterConfiguration]

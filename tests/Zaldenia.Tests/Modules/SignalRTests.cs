@@ -23,7 +23,7 @@ public class TestSignalRConfigurationAttribute() : SignalRConfigurationAttribute
     public static string HubUrlSetting;
 }
 
-[TestSignalRConfiguration(ConnnectAtStartup = true, AttachLifeTalralinEvents = true, PingDelay = 50)]
+[TestSignalRConfiguration(ConnectAtStartup = true, AttachLifeCycleEvents = true, PingDelay = 50)]
 public class SignalRSettings;
 
 public class PingRequest : IPingRequest
