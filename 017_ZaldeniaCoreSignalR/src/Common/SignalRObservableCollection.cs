@@ -24,7 +24,7 @@ namespace Zaldenia.Core.SignalR.Common
 
         public SignalRObservableCollection(IEnumerable<T> items) : base(items) { }
 
-        public void SetListenerSource(INotifyCollectionChanged source, Action<IListItem>? onAdd = null, Action<IListItem>? onRemove = null, Action? OnUpdate = null)
+        public void SetListenerSource(INotifyCollectionChanged source, Action<IListItem>? onAdd = null, Action<IListItem>? onRemove = null, Action? onUpdate = null)
         {
             if (source == null)
             {
@@ -37,13 +37,13 @@ namespace Zaldenia.Core.SignalR.Common
             OnAdd = p =>
             {
                 (onAdd ?? (i => Add((T)i)))(p);
-                OnUpdate?.Invoke();
+                onUpdate?.Invoke();
             };
 
             OnRemove = p =>
             {
                 (onRemove ?? (i => this.Where(i => i.Id == p.Id).ToArray().ToList().ForEach(i => Remove(i))))(p);
-                OnUpdate?.Invoke();
+                onUpdate?.Invoke();
             };
         }
 
