@@ -17,7 +17,7 @@ namespace Zaldenia.Core.GraphQl.BL
 
         [JsonProperty("startCursor")]
         [Queryable]
-        public string startCursor { get; set; }
+        public string StartCursor { get; set; }
 
         [JsonProperty("endCursor")]
         [Queryable]
