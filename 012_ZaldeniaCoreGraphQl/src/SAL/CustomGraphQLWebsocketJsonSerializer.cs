@@ -71,7 +71,7 @@ namespace Zaldenia.Core.GraphQl.SAL
                 }
                 else
                 {
-                    ExceptionDispatchInfo.Capture(ex as Exception).Throw();
+                    ExceptionDispatchInfo.Capture(ex).Throw();
                     throw;
                 }
             }
