@@ -25,7 +25,7 @@ public class GetRequest<TResult> : GetRequest
 
     public override void OnDataChanged<T>(T result)
     {
-        OnData?.Invoke((object)result as TResult);
+        OnData?.Invoke(result as TResult);
         base.OnDataChanged(result);
     }
 }
