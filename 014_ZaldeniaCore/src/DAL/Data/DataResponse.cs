@@ -18,6 +18,6 @@ namespace Zaldenia.Core.DAL.Data
             Type = DataResponseType.Error;
         }
 
-        public bool IsSucces => this.Type == DataResponseType.Succes;
+        public bool IsSuccess => this.Type == DataResponseType.Succes;
     }
 }
