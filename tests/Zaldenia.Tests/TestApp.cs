@@ -21,7 +21,7 @@ public class Translation : IEntity, ITranslation
 public class TestCoreConfigurationAttribute : CoreConfigurationAttribute
 {
     public static string Language = "nl";
-    public TestCoreConfigurationAttribute() => LanguageIdRetreiver = () => Language;
+    public TestCoreConfigurationAttribute() => LanguageIdRetriever = () => Language;
 }
 
 /// <summary>An app as Talralin builds it: a splash view model, translations and the modules it lists.</summary>

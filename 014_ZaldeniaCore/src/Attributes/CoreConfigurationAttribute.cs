@@ -17,7 +17,7 @@ namespace Zaldenia.Core.Attributes
 
         public bool UseDefaultLanguageId { get; set; }
         public string DefaultLanguageId { get; set; }
-        public Func<string> LanguageIdRetreiver { get; protected set; }
+        public Func<string> LanguageIdRetriever { get; protected set; }
         public bool DialogsShouldWaitForDialog { get; set; }
     }
 }

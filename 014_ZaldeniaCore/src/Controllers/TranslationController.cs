@@ -85,7 +85,7 @@ namespace Zaldenia.Core.Controllers
         {
             if (languageCode == null)
             {
-                languageCode = BaseAccountControllerHolder.Instance?.CurrentAccount?.LanguageCode ?? ZaldeniaCore.Configuration?.LanguageIdRetreiver?.Invoke();
+                languageCode = BaseAccountControllerHolder.Instance?.CurrentAccount?.LanguageCode ?? ZaldeniaCore.Configuration?.LanguageIdRetriever?.Invoke();
             }
 
             if (this.IsInitialized)

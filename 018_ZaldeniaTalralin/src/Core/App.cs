@@ -61,7 +61,7 @@ public class App : Zaldenia.Core.BaseApplication<SplashViewModel, Translation>
 /// <summary>Texts are in the signed-in member's language (LoginService.LanguageCode).</summary>
 public class TalralinConfigurationAttribute : CoreConfigurationAttribute
 {
-    public TalralinConfigurationAttribute() => LanguageIdRetreiver = () => Mvx.IoCProvider.Resolve<LoginService>().LanguageCode;
+    public TalralinConfigurationAttribute() => LanguageIdRetriever = () => Mvx.IoCProvider.Resolve<LoginService>().LanguageCode;
 }
 
 /// <summary>AppCenter's app secret is in the app's settings.</summary>
