@@ -122,10 +122,10 @@ namespace Zaldenia.Core
                  CoreModuleContinuation(t);
                  return !t.IsFaulted;
              }).ConfigureAwait(false))
-                await Modules.Load(GetCoreAssembly(), GetModuleTypes().Concat(GetPlatFormModuleTypes()).ToArray()).ContinueWith(ModulesTaskContinuation).ConfigureAwait(false);
+                await Modules.Load(GetCoreAssembly(), GetModuleTypes().Concat(GetPlatformModuleTypes()).ToArray()).ContinueWith(ModulesTaskContinuation).ConfigureAwait(false);
         });
 
-        protected virtual Type[] GetPlatFormModuleTypes()
+        protected virtual Type[] GetPlatformModuleTypes()
         {
             return Array.Empty<Type>();
         }

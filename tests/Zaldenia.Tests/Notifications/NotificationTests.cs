@@ -42,7 +42,7 @@ public class RideNotificationController : NotificationController
 public class NotificationsCoreApp : Zaldenia.Core.BaseApplication<AndroidSplashViewModel, Translation>
 {
     protected override Type[] GetModuleTypes() => [];
-    protected override Type[] GetPlatFormModuleTypes() => [typeof(NotificationsModule)];
+    protected override Type[] GetPlatformModuleTypes() => [typeof(NotificationsModule)];
     protected override Assembly GetCoreAssembly() => typeof(NotificationsCoreApp).Assembly;
     public override bool ShouldLoadLocalTranslations => true;
     protected override void RegisterSingletons() => Register<INotificationController>(new RideNotificationController());
