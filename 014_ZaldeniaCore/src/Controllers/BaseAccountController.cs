@@ -6,7 +6,7 @@ using Zaldenia.Core.Controllers.Contracts;
 
 namespace Zaldenia.Core.Controllers
 {
-    public class AccountChangdEventArgs : EventArgs { }
+    public class AccountChangedEventArgs : EventArgs { }
 
     public abstract class BaseAccountController<Account> : BaseController, IAccountController where Account : class, IEntity, IAccount, new()
     {
@@ -72,7 +72,7 @@ namespace Zaldenia.Core.Controllers
 
         protected void InvokeChangedEvent()
         {
-            OnAccountChanged?.Invoke(this, new AccountChangdEventArgs());
+            OnAccountChanged?.Invoke(this, new AccountChangedEventArgs());
         }
 
         public virtual Task<bool> Register(Account CurrentAccount)
@@ -85,7 +85,7 @@ namespace Zaldenia.Core.Controllers
         {
             CurrentAccount = null;
             this.Database?.ClearTable<Account>();
-            OnAccountChanged?.Invoke(this, new AccountChangdEventArgs());
+            OnAccountChanged?.Invoke(this, new AccountChangedEventArgs());
             return Task.CompletedTask;
         }
 
@@ -108,7 +108,7 @@ namespace Zaldenia.Core.Controllers
 
             this.CurrentAccount = CurrentAccount;
             this.Database?.SaveItem<Account>(CurrentAccount);
-            OnAccountChanged?.Invoke(this, new AccountChangdEventArgs());
+            OnAccountChanged?.Invoke(this, new AccountChangedEventArgs());
             return Task.CompletedTask;
         }
 

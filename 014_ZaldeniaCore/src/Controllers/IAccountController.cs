@@ -8,7 +8,7 @@ namespace Zaldenia.Core.Controllers
     //   sender:
     //
     //   e:
-    public delegate void AccountChangedEventHandler(object sender, AccountChangdEventArgs e);
+    public delegate void AccountChangedEventHandler(object sender, AccountChangedEventArgs e);
 
     // Summary:
     //     protoype for AccountControllers
