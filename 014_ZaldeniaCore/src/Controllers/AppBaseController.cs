@@ -12,7 +12,7 @@ namespace Zaldenia.Core.Controllers
     public abstract class AppBaseController : IAppControllerService
     {
         public static AppBaseController Instance;
-        public bool isInBackGround { get; protected set; }
+        public bool IsInBackground { get; protected set; }
         public event EventHandler<EventArgs> OnEnteredForeground;
         public event EventHandler<EventArgs> OnEnteredrBackground;
 
@@ -23,7 +23,7 @@ namespace Zaldenia.Core.Controllers
 
         public virtual void OnEnterBackground()
         {
-            isInBackGround = true;
+            IsInBackground = true;
             OnEnteredrBackground?.Invoke(this, EventArgs.Empty);
 
             var service = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
@@ -36,7 +36,7 @@ namespace Zaldenia.Core.Controllers
 
         public virtual void OnEnterForeground()
         {
-            isInBackGround = false;
+            IsInBackground = false;
             OnEnteredForeground?.Invoke(this, EventArgs.Empty);
         }
 

@@ -304,7 +304,7 @@ namespace Zaldenia.Core.Services
             try
             {
                 var controller = AppBaseController.Instance;
-                if (controller != null && controller.isInBackGround && viewModelType.GetCustomAttribute<BackgroundViewModelAttribute>() == null)
+                if (controller != null && controller.IsInBackground && viewModelType.GetCustomAttribute<BackgroundViewModelAttribute>() == null)
                     return false;
 
                 Stack.TryPeek(out var lastViewModel);

@@ -158,7 +158,7 @@ public class ControllerTests
         AppBaseController.Instance.OnEnterBackground();
         try
         {
-            Assert.True(controller.isInBackGround);
+            Assert.True(controller.IsInBackground);
             await Wait.For(() => navigation.GetViewModel<RideReminderViewModel>() == null ? events : null);
             Assert.NotNull(navigation.GetViewModel<DialogViewModel>());
         }
@@ -166,7 +166,7 @@ public class ControllerTests
         {
             AppBaseController.Instance.OnEnterForeground();
         }
-        Assert.False(controller.isInBackGround);
+        Assert.False(controller.IsInBackground);
         Assert.Equal(new[] { "background", "foreground" }, events);
     }
 
