@@ -34,12 +34,12 @@ namespace Zaldenia.Core.Controllers
 
         void Connectivity_ConnectivityChanged(object sender, Microsoft.Maui.Networking.ConnectivityChangedEventArgs e)
         {
-            var accessList = e.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.Internet || e.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.ConstrainedInternet;
+            var isConnected = e.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.Internet || e.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.ConstrainedInternet;
             AppConnectivityChangedEventArgs connectivity = new AppConnectivityChangedEventArgs
             {
-                Title = accessList ? T_InternetAvailable : T_NoInternet,
+                Title = isConnected ? T_InternetAvailable : T_NoInternet,
                 Description = "",
-                IsConnected = accessList
+                IsConnected = isConnected
             };
 
             Debug.WriteLine($"[Connection changed] => Connected = {connectivity.IsConnected}");

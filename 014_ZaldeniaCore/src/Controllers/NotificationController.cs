@@ -17,7 +17,7 @@ namespace Zaldenia.Core.Controllers
         System.Type _registerNotificationType;
         System.Reflection.MethodInfo _getitemsMethodInfo;
         System.Reflection.MethodInfo _SaveItemMethodInfo;
-        System.Reflection.MethodInfo _DeletesItemMethodInfo;
+        System.Reflection.MethodInfo _DeleteItemsMethodInfo;
         System.Reflection.MethodInfo _castMethodInfo;
 
         #endregion
@@ -127,7 +127,7 @@ namespace Zaldenia.Core.Controllers
         {
             get
             {
-                return this._DeletesItemMethodInfo ?? (this._DeletesItemMethodInfo = typeof(ICache).GetTypeInfo().GetAllMethods().FirstOrDefault(i => i.Name == "DeleteItems").MakeGenericMethod(new[] { this.RegisterNotificationType }));
+                return this._DeleteItemsMethodInfo ?? (this._DeleteItemsMethodInfo = typeof(ICache).GetTypeInfo().GetAllMethods().FirstOrDefault(i => i.Name == "DeleteItems").MakeGenericMethod(new[] { this.RegisterNotificationType }));
             }
         }
 

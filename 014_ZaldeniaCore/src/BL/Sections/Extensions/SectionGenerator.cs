@@ -318,11 +318,11 @@ namespace Zaldenia.Core.BL.Sections.Extensions
                 }
             }
 
-            var method2 = methods.FirstOrDefault(i => i.GetParameters().Length == 1 && (i.Name == $"Translate{translateType}"));
+            var translateMethod = methods.FirstOrDefault(i => i.GetParameters().Length == 1 && (i.Name == $"Translate{translateType}"));
 
-            if (method2 != null)
+            if (translateMethod != null)
             {
-                res = method2?.Invoke(data, new object[] { prop })?.ToString();
+                res = translateMethod?.Invoke(data, new object[] { prop })?.ToString();
                 if (res != null)
                 {
                     return res;
