@@ -100,7 +100,7 @@ namespace Zaldenia.Core.Common
             {
                 try
                 {
-                    viewsContainer.Add(i.Item1 as Type, i.Item2 as Type);
+                    viewsContainer.Add(i.Item1, i.Item2);
                 }
                 catch (Exception) { }
             }

@@ -55,15 +55,13 @@ namespace Zaldenia.Core.BL.Sections.Extensions
                 .Where(i => i != null)
                 .ToArray();
 
-            var section = new Section
+            return new Section
             {
                 Id = data.GetType().FullName,
                 IsVisible = true,
                 ListItems = sectionItems.Cast<IListItem>().ToObservableCollection(),
                 Title = globalAttribute?.Title?.Translate()
             };
-
-            return section;
         }
 
         private static void SetBaseData(BaseSectionItem sectionItem, object data, PropertyInfo prop,
