@@ -55,15 +55,13 @@ namespace Zaldenia.Core.BL.Sections.Extensions
                 .Where(i => i != null)
                 .ToArray();
 
-            var section = new Section
+            return new Section
             {
                 Id = data.GetType().FullName,
                 IsVisible = true,
                 ListItems = sectionItems.Cast<IListItem>().ToObservableCollection(),
                 Title = globalAttribute?.Title?.Translate()
             };
-
-            return section;
         }
 
         private static void SetBaseData(BaseSectionItem sectionItem, object data, PropertyInfo prop,
@@ -318,11 +316,11 @@ namespace Zaldenia.Core.BL.Sections.Extensions
                 }
             }
 
-            var method2 = methods.FirstOrDefault(i => i.GetParameters().Length == 1 && (i.Name == $"Translate{translateType}"));
+            var translateMethod = methods.FirstOrDefault(i => i.GetParameters().Length == 1 && (i.Name == $"Translate{translateType}"));
 
-            if (method2 != null)
+            if (translateMethod != null)
             {
-                res = method2?.Invoke(data, new object[] { prop })?.ToString();
+                res = translateMethod?.Invoke(data, new object[] { prop })?.ToString();
                 if (res != null)
                 {
                     return res;
