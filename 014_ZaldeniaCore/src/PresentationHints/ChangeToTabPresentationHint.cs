@@ -15,4 +15,17 @@ namespace Zaldenia.Core.PresentationHints
             GroupName = groupName;
         }
     }
+
+    public class ChangeToTabpresentationHint : MvxPresentationHint
+    {
+        public Type TargetViewModelType { get; set; }
+
+        public string GroupName { get; set; }
+
+        public ChangeToTabpresentationHint(Type targetViewModelType, string groupName) : base(null)
+        {
+            TargetViewModelType = targetViewModelType;
+            GroupName = groupName;
+        }
+    }
 }
