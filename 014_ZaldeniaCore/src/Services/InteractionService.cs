@@ -29,7 +29,7 @@ namespace Zaldenia.Core.Services
             Action<object> rateApp = p => InvokeInteractionRequest(sender, new RateInteractionRequest() { OnFailed = onFailed });
             if (showDialog)
             {
-                Modules.DependencyResolver.Resolve<IDialogService>().RaiseDialog(Common.Constants.DialogRateTitle, Common.Constants.DialogRateBody, new ZaldeniaCommand(rateApp) { Text = Common.Constants.DialogRateOk }, new DialogCancelCommand((Action<object>)null) { Text = Common.Constants.DialogRateCancel });
+                Modules.DependencyResolver.Resolve<IDialogService>().RaiseDialog(Common.Constants.DialogRateTitle, Common.Constants.DialogRateBody, new ZaldeniaCommand(rateApp) { Text = Common.Constants.DialogRateOk }, new DialogCancelCommand(null) { Text = Common.Constants.DialogRateCancel });
                 return;
             }
             rateApp.Invoke(null);
