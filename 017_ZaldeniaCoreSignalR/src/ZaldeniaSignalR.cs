@@ -38,7 +38,7 @@ namespace Zaldenia.Core.SignalR
             if (Configuration.AttachLifeTalralinEvents)
             {
                 AppControllerService.OnEnteredForeground += AppControllerService_OnEnteredForeground;
-                AppControllerService.OnEnteredrBackground += AppControllerService_OnEnteredrBackground;
+                AppControllerService.OnEnteredBackground += AppControllerService_OnEnteredBackground;
             }
 
             // connect if enabled
@@ -55,7 +55,7 @@ namespace Zaldenia.Core.SignalR
             if (Configuration.AttachLifeTalralinEvents)
             {
                 AppControllerService.OnEnteredForeground -= AppControllerService_OnEnteredForeground;
-                AppControllerService.OnEnteredrBackground -= AppControllerService_OnEnteredrBackground;
+                AppControllerService.OnEnteredBackground -= AppControllerService_OnEnteredBackground;
             }
 
             Configuration = null;
@@ -111,7 +111,7 @@ namespace Zaldenia.Core.SignalR
             }
         }
 
-        private async void AppControllerService_OnEnteredrBackground(object sender, EventArgs e)
+        private async void AppControllerService_OnEnteredBackground(object sender, EventArgs e)
         {
             await (Service?.Disconnect() ?? Task.CompletedTask);
         }

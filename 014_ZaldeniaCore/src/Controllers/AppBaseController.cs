@@ -14,7 +14,7 @@ namespace Zaldenia.Core.Controllers
         public static AppBaseController Instance;
         public bool isInBackGround { get; protected set; }
         public event EventHandler<EventArgs> OnEnteredForeground;
-        public event EventHandler<EventArgs> OnEnteredrBackground;
+        public event EventHandler<EventArgs> OnEnteredBackground;
 
         protected AppBaseController()
         {
@@ -24,7 +24,7 @@ namespace Zaldenia.Core.Controllers
         public virtual void OnEnterBackground()
         {
             isInBackGround = true;
-            OnEnteredrBackground?.Invoke(this, EventArgs.Empty);
+            OnEnteredBackground?.Invoke(this, EventArgs.Empty);
 
             var service = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
             var dialogList = (from i in service.Stack where i.GetType().GetCustomAttribute<DialogAttribute>() != null && i.GetType().GetCustomAttribute<DialogAttribute>().CanCloseOnBackground select i).ToArray();

@@ -6,6 +6,6 @@ namespace Zaldenia.Core.Services
     public interface IAppControllerService
     {
         event EventHandler<EventArgs> OnEnteredForeground;
-        event EventHandler<EventArgs> OnEnteredrBackground;
+        event EventHandler<EventArgs> OnEnteredBackground;
     }
 }

@@ -150,7 +150,7 @@ public class ControllerTests
         var navigation = Mvx.IoCProvider.Resolve<IZaldeniaNavigationService>();
         var controller = new TestAppController();
         var events = new List<string>();
-        controller.OnEnteredrBackground += (s, e) => events.Add("background");
+        controller.OnEnteredBackground += (s, e) => events.Add("background");
         controller.OnEnteredForeground += (s, e) => events.Add("foreground");
         await navigation.Navigate(new DialogViewModel("Title", "Body"));
         await navigation.Navigate<RideReminderViewModel>();
