@@ -33,7 +33,7 @@ namespace Zaldenia.Core.Services.Locations
 
         GeoLocationService GeoLocationService => Mvx.IoCProvider.Resolve<GeoLocationService>();
 
-        public async Task<Location> GetLocation(LocationAccuracy locationAccuracy, int intervalMiliseconds, int maxLocationExpiration = 300, bool forcePermission = false)
+        public async Task<Location> GetLocation(LocationAccuracy locationAccuracy, int intervalMilliseconds, int maxLocationExpiration = 300, bool forcePermission = false)
         {
 				await RequestGate.WaitAsync();
 
@@ -51,9 +51,9 @@ namespace Zaldenia.Core.Services.Locations
 					{
 						HasAskedForPermission = true;
 						HasPermission = null;
-						new RequestPermissionCommand<LocationService>(PermissionType.Location, this, (permissionType, objectArgument, requestPermisionEvent) =>
+						new RequestPermissionCommand<LocationService>(PermissionType.Location, this, (permissionType, objectArgument, requestPermissionEvent) =>
 						{
-							PermissionCallback(locationAccuracy, intervalMiliseconds, permissionType, objectArgument, requestPermisionEvent);
+							PermissionCallback(locationAccuracy, intervalMilliseconds, permissionType, objectArgument, requestPermissionEvent);
 						}).Execute();
 					}
 					else
@@ -61,7 +61,7 @@ namespace Zaldenia.Core.Services.Locations
 						PermissionGrantedOn = DateTime.UtcNow;
 						if (!GpsService.Started)
 						{
-							GpsService.Start(this, GpsType.Geo, locationAccuracy, intervalMiliseconds);
+							GpsService.Start(this, GpsType.Geo, locationAccuracy, intervalMilliseconds);
 						}
 					}
 
@@ -100,7 +100,7 @@ namespace Zaldenia.Core.Services.Locations
             set;
         }
 
-        void PermissionCallback(LocationAccuracy locationAccuracy, int intervalMiliseconds, PermissionType arg1, object arg2, Events.RequestPermissionEventArgs arg3)
+        void PermissionCallback(LocationAccuracy locationAccuracy, int intervalMilliseconds, PermissionType arg1, object arg2, Events.RequestPermissionEventArgs arg3)
         {
             PermissionGrantedOn = DateTime.UtcNow;
             if (arg1.HasFlag(PermissionType.Location))
@@ -108,7 +108,7 @@ namespace Zaldenia.Core.Services.Locations
                 HasPermission = true;
                 if (!GpsService.Started)
                 {
-                    GpsService.Start(this, GpsType.Geo, locationAccuracy, intervalMiliseconds);
+                    GpsService.Start(this, GpsType.Geo, locationAccuracy, intervalMilliseconds);
                 }
             }
             else
