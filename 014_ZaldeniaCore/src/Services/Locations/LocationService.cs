@@ -100,10 +100,10 @@ namespace Zaldenia.Core.Services.Locations
             set;
         }
 
-        void PermissionCallback(LocationAccuracy locationAccuracy, int intervalMilliseconds, PermissionType arg1, object arg2, Events.RequestPermissionEventArgs arg3)
+        void PermissionCallback(LocationAccuracy locationAccuracy, int intervalMilliseconds, PermissionType permissionType, object objectArgument, Events.RequestPermissionEventArgs requestPermissionEvent)
         {
             PermissionGrantedOn = DateTime.UtcNow;
-            if (arg1.HasFlag(PermissionType.Location))
+            if (permissionType.HasFlag(PermissionType.Location))
             {
                 HasPermission = true;
                 if (!GpsService.Started)

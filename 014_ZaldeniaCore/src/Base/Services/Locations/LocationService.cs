@@ -82,10 +82,10 @@ namespace Zaldenia.Core.Base.Services.Locations
         }
 
         DateTime PermissionGrantedOn { get; set; }
-        private void PermissionCallback(PermissionType arg1, object arg2, RequestPermissionEventArgs arg3)
+        private void PermissionCallback(PermissionType permissionType, object objectArgument, RequestPermissionEventArgs requestPermissionEvent)
         {
             PermissionGrantedOn = DateTime.UtcNow;
-            if (arg1.HasFlag(PermissionType.LocationWhenInUse))
+            if (permissionType.HasFlag(PermissionType.LocationWhenInUse))
             {
                 HasPermission = true;
                 if (!GpsService.Started)
