@@ -31,7 +31,7 @@ namespace Zaldenia.Core.Services
         void ClearStack();
         Task ClearTabStack(TabViewModelAttribute attribute);
         Task ClearStackAndContinueWith(Func<Task> task);
-        bool CanClose(Type getType);
+        bool CanClose(Type vmType);
         bool CanClose<TViewModel>() where TViewModel : IMvxViewModel;
     }
 }
