@@ -7,7 +7,7 @@ namespace Zaldenia.Talralin.Core.SAL;
 
 public interface IMarketPlaceApi
 {
-    Task<CollectionSegment<Parcel>> FetchMarketPlaceItemslaceItems(Guid? clubId, AdvertisementType type, int skip, int take);
+    Task<CollectionSegment<Parcel>> FetchMarketPlaceItems(Guid? clubId, AdvertisementType type, int skip, int take);
 
     Task<Parcel> FetchMarketPlaceItem(Guid itemId);
 

@@ -11,5 +11,5 @@ public interface IRideImageApi
     Task<bool> DeleteRideImage(Guid imageId);
     Task<bool> ReportRideImage(Guid imageId);
 
-    Task<string> FetchShareRideImage(Guid imageId, DateTime startTimeLoca);
+    Task<string> FetchShareRideImage(Guid imageId, DateTime startTimeLocal);
 }
