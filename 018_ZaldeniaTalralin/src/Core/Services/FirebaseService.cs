@@ -45,16 +45,16 @@ public class FirebaseService
     {
         if (HasConsent)
         {
-            LogController.Log(sender, (object)key, value, type);
+            LogController.Log(sender, key, value, type);
             return;
         }
 
         lock (Queue)
         {
             if (HasConsent)
-                LogController.Log(sender, (object)key, value, type);
+                LogController.Log(sender, key, value, type);
             else
-                Queue.Enqueue(() => { LogController.Log(sender, (object)key, value, type); });
+                Queue.Enqueue(() => { LogController.Log(sender, key, value, type); });
         }
     }
 

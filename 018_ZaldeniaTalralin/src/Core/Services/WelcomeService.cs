@@ -20,7 +20,6 @@ public class WelcomeService : BaseService
 
 		var key = $"WelcomeMessage_{Random.Next(0, welcomeCount)}";
 
-		var translation = key.Translate();
-		return translation;
+		return key.Translate();
 	}
 }
