@@ -196,9 +196,9 @@ public class ParticipateService : BaseService, ISignalRService
 		};
 	}
 
-	private bool CanDoRideParticipate(object obj)
+	private bool CanDoRideParticipate(object param)
 	{
-		if (obj is not BaseRide ride) return false;
+		if (param is not BaseRide ride) return false;
 		return !ride.IsInPast;
 	}
 
