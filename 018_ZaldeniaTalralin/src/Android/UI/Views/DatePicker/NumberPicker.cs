@@ -37,7 +37,7 @@ public class NumberPicker<T> : LinearLayout
 
     public Action<int> OnSelect { get; set; }
 
-    /// <summary>Turns the wheel to the item at the position (the stand-in device shows the end of a turn at once).</summary>
+    /// <summary>Turns the wheel to the item at the position (it shows the end of a turn at once).</summary>
     public void Update(int position, bool animate)
     {
         _position = position;
