@@ -83,10 +83,9 @@ namespace Zaldenia.Talralin.Android.Screens.Filters
             Content.AddView(_footer);
         }
 
-        void OnDateSelect(int obj)
+        void OnDateSelect(int position)
         {
-            var selected = Dates[obj];
-			ViewModel.SelectedDate = selected;
+			ViewModel.SelectedDate = Dates[position];
 		}
 
         List<DateTime> GetDates()
