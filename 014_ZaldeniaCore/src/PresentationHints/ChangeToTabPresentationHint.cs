@@ -22,7 +22,7 @@ namespace Zaldenia.Core.PresentationHints
 
         public string GroupName { get; set; }
 
-        public ChangeToTabpresentationHint(Type targetViewModelType, string groupName) : base(null)
+        public ChangeToTabpresentationHint(Type targetViewModelType, string groupName) : base((MvxBundle)null)
         {
             TargetViewModelType = targetViewModelType;
             GroupName = groupName;
