@@ -22,9 +22,9 @@ namespace Zaldenia.Core.Sentry
                 CoreAssembly = coreAssembly;
                 GetConfiguration();
 
-                var dns = GetDns();
-                if (string.IsNullOrWhiteSpace(dns))
-                    throw new InvalidOperationException("Dns is not set");
+                var dsn = GetDsn();
+                if (string.IsNullOrWhiteSpace(dsn))
+                    throw new InvalidOperationException("Dsn is not set");
                 var environment = GetEnvironment();
                 FetchAppSettings();
                 if (AppSettings?.LoggingEnabled == false)
@@ -32,7 +32,7 @@ namespace Zaldenia.Core.Sentry
 
                 SentrySdk.Init(options =>
                 {
-                    options.Dsn = dns;
+                    options.Dsn = dsn;
                     options.Environment = environment;
                     options.AutoSessionTracking = true;
                     options.CaptureFailedRequests = false;
@@ -71,11 +71,11 @@ namespace Zaldenia.Core.Sentry
             return Task.FromResult(true);
         }
 
-        private string GetDns()
+        private string GetDsn()
         {
             if (Configuration == null)
                 return null;
-            return Configuration.DnsFunc?.Invoke() ?? Configuration.Dns;
+            return Configuration.DsnFunc?.Invoke() ?? Configuration.Dsn;
         }
 
         private string GetEnvironment()

@@ -7,12 +7,12 @@ namespace Zaldenia.Core.Sentry.Attributes;
 public class SentryConfigurationAttribute : Attribute 
 {
     public LogLevel LogLevel { get; set; } = LogLevel.Critical;
-    public string Dns { get; set; }
+    public string Dsn { get; set; }
     public object Environment { get; set; }
     public bool EnableUnobservedTaskException { get; set; }
 
     public Action<string> LogOutput { get; protected set; }
-    public Func<string> DnsFunc { get; protected set; }
+    public Func<string> DsnFunc { get; protected set; }
     public Func<string> EnvironmentFunc { get; protected set; }
     public Action<SentryOptions> AdditionalInit { get; protected set; }
 }

@@ -16,7 +16,7 @@ namespace Zaldenia.Tests.ModuleTests;
 public class TestSentryConfigurationAttribute : SentryConfigurationAttribute
 {
     public static string DsnSetting;
-    public TestSentryConfigurationAttribute() => DnsFunc = () => DsnSetting;
+    public TestSentryConfigurationAttribute() => DsnFunc = () => DsnSetting;
 }
 
 [TestSentryConfiguration(LogLevel = LogLevel.Warning, Environment = "staging")]
