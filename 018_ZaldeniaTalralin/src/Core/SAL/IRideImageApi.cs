@@ -1,5 +1,5 @@
 using Zaldenia.Talralin.Server.Shared.BL;
-using Zaldenia.Talralin.Server.Shared.BL.Ìnputs;
+using Zaldenia.Talralin.Server.Shared.BL.Inputs;
 
 namespace Zaldenia.Talralin.Core.SAL;
 
